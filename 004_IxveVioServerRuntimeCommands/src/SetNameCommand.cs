@@ -1,0 +1,27 @@
+using System.CommandLine;
+using IxveVio.Network;
+
+namespace IxveVio.Server.Runtime.Commands
+{
+    public sealed class SetNameCommand : Command
+    {
+        public SetNameCommand() : base("setname")
+        {
+        }
+
+        private sealed class SetNameHandler
+        {
+            internal void Handle(ParseResult result)
+            {
+                var name = result.GetRequiredValue<string>("name");
+                if (Program.Server is null)
+                    return;
+                // The override is set before the broadcast, so clients that ask for the server
+                // info get the new name.
+                Program.Server.NameRequest.SetOverride(name);
+                var message = new GenericCallbackMessage(ECallbackMessageEvent.UpdateServerInfo);
+                Program.Server.ClientManager.BroadcastReliable(message);
+            }
+        }
+    }
+}

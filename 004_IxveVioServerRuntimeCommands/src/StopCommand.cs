@@ -1,0 +1,21 @@
+using System.CommandLine;
+
+namespace IxveVio.Server.Runtime.Commands
+{
+    public sealed class StopCommand : Command
+    {
+        public StopCommand() : base("stop")
+        {
+        }
+
+        private sealed class StopHandler
+        {
+            internal void Handle(ParseResult __)
+            {
+                // The returned task is discarded, so this handler returns before the stop
+                // completes.
+                _ = Program.TriggerStop();
+            }
+        }
+    }
+}

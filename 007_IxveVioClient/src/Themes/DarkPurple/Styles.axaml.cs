@@ -1,0 +1,16 @@
+#pragma warning disable CA1416
+using Avalonia;
+using Avalonia.Markup.Xaml;
+using Avalonia.Markup.Xaml.Styling;
+
+namespace IxveVio.Client.Themes.DarkPurple
+{
+    public class Styles : Avalonia.Styling.Styles
+    {
+        public Styles()
+        {
+            // Fills this style set from Styles.axaml, whose x:Class must name this type.
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

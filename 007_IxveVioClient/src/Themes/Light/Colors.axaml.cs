@@ -1,0 +1,18 @@
+using Avalonia.Markup.Xaml;
+
+namespace IxveVio.Client.Themes.Light
+{
+    public class Colors : Avalonia.Controls.ResourceDictionary
+    {
+        public Colors()
+        {
+            // Colors.axaml names this type as x:Class, so loading fills it with its colours.
+            InitializeComponent();
+        }
+
+        private void InitializeComponent()
+        {
+            AvaloniaXamlLoader.Load(this);
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using Avalonia;
+using Avalonia.Controls;
+using Avalonia.Controls.Primitives;
+using Avalonia.Markup.Xaml;
+using Avalonia.Media;
+using Avalonia.Styling;
+
+namespace IxveVio.Client.Themes.Light;
+
+/// <summary>
+/// The base type is fully qualified because this class is also named Styles.
+/// </summary>
+public class Styles : Avalonia.Styling.Styles
+{
+    public Styles()
+    {
+        AvaloniaXamlLoader.Load(this);
+    }
+}

@@ -1,0 +1,13 @@
+using Avalonia.Controls;
+using Avalonia.Markup.Xaml;
+
+namespace IxveVio.Client.Views.Home;
+
+public partial class HostServerView : UserControl
+{
+    public HostServerView()
+    {
+        // Loads the markup, whose compiled bindings expect a HostServerViewModel DataContext.
+        this.InitializeComponent();
+    }
+}

@@ -1,0 +1,173 @@
+using System;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui;
+using Microsoft.Maui.Controls;
+using Microsoft.Maui.Graphics;
+using SimpleToolkit.Core;
+using IxveVio.Maui.Models;
+using IxveVio.Maui.Services;
+using IxveVio.Maui.ViewModels;
+
+namespace IxveVio.Maui.Views.Desktop;
+
+public partial class Voice : ContentPage
+{
+    public Voice()
+    {
+        // The page cannot work without a client, so construction fails here if the service is not
+        // registered or has no client.
+        VCClient = IPlatformApplication.Current?.Services.GetService<VCService>()?.VCClient;
+        if (VCClient == null)
+            throw new NullReferenceException("VCClient is null!");
+
+        // The key has to exist before InitializeComponent, because a StaticResource lookup in the
+        // XAML resolves while the page is being built.
+        Resources.Add("ParticipantsTemplate", LoadDataTemplate());
+        BindingContext = new VoiceViewModel(this, VCClient);
+
+        InitializeComponent();
+    }
+
+    public DataTemplate LoadDataTemplate()
+    {
+        // The factory runs once for each participant card, so every card gets its own Style and
+        // trigger instances.
+        return new DataTemplate(() =>
+        {
+            // The trigger compares against the string "True", so the bound value is matched by its
+            // text form.
+            var borderColorTrigger = new DataTrigger(typeof(Border))
+            {
+                Binding = new Binding("IsSpeaking"),
+                Value = true.ToString()
+            };
+            // The first hex pair is alpha, so this is a mostly transparent green that shows only
+            // while IsSpeaking is true.
+            borderColorTrigger.Setters.Add(new Setter { Property = Border.StrokeProperty, Value = new SolidColorBrush(Color.FromArgb("#3f11FF11")) });
+            var borderStyle = new Style(typeof(Border));
+            borderStyle.Triggers.Add(borderColorTrigger);
+
+            var border = new Border
+            {
+                HorizontalOptions = LayoutOptions.Fill,
+                StrokeThickness = 2.5,
+                VerticalOptions = LayoutOptions.StartAndExpand,
+                Style = borderStyle,
+            };
+            
+            //Names
+            var nameLabel = new Label
+            {
+                Margin = new Thickness(5),
+                FontSize = Device.GetNamedSize(NamedSize.Title, typeof(Label)),
+            };
+            nameLabel.SetValue(Grid.ColumnProperty, 0);
+            nameLabel.SetBinding(Label.TextProperty, new Binding("Participant.Name"));
+            nameLabel.SetValue(Label.VerticalTextAlignmentProperty, TextAlignment.Center);
+
+            var nameGrid = new Grid();
+            // Columns: the name has a fixed 250 width, the volume controls fill what is left, and
+            // the last two 38-wide columns hold the mute and deafen icons.
+            nameGrid.ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(250), 
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(38),
+                new ColumnDefinition(38));
+            nameGrid.Add(nameLabel);
+
+            //Volume
+            var volumeGrid = new Grid();
+            volumeGrid.ColumnDefinitions = new ColumnDefinitionCollection(new ColumnDefinition(GridLength.Star), new ColumnDefinition(GridLength.Auto));
+            volumeGrid.SetValue(Grid.ColumnProperty, 1);
+            volumeGrid.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
+
+            //Slider
+            var volumeSlider = new Slider
+            {
+                Maximum = 2.0,
+                Minimum = 0.0
+            };
+            // The slider runs from 0.0 to 2.0, so a participant can be boosted up to twice their
+            // normal volume.
+            volumeSlider.SetBinding(Slider.ValueProperty, new Binding("Volume"));
+            volumeSlider.SetValue(Grid.ColumnProperty, 0);
+
+            //Volume Max Text
+            var volumeTextMax = new Label
+            {
+                Margin = new Thickness(5, 0, 5, 0),
+                FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
+            };
+            // P0 multiplies by 100 with no decimals, so 1.0 shows as about "100 %" and 2.0 as "200
+            // %". The exact spacing depends on culture.
+            volumeTextMax.SetBinding(Label.TextProperty, new Binding("Volume", stringFormat: "{0:P0}"));
+            volumeTextMax.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
+            volumeTextMax.SetValue(Grid.ColumnProperty, 1);
+
+            volumeGrid.Add(volumeSlider);
+            volumeGrid.Add(volumeTextMax);
+            nameGrid.Add(volumeGrid);
+
+            var muteIcon = new Icon
+            {
+                HorizontalOptions = LayoutOptions.End,
+                Source = ImageSource.FromFile("microphone_off.png")
+            };
+            muteIcon.SetAppThemeColor(Icon.TintColorProperty, Colors.Black, Colors.White);
+
+            muteIcon.SetValue(Grid.ColumnProperty, 2);
+            muteIcon.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+            // Both triggers are needed because an icon is visible by default. With only the true
+            // trigger, the icon would also show for unmuted participants.
+            var muteIconMutedTrigger = new DataTrigger(typeof(Icon))
+            {
+                Binding = new Binding("IsMuted"),
+                Value = true.ToString()
+            };
+            muteIconMutedTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
+            var muteIconUnmutedTrigger = new DataTrigger(typeof(Icon))
+            {
+                Binding = new Binding("IsMuted"),
+                Value = false.ToString()
+            };
+            muteIconUnmutedTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
+            var muteIconStyle = new Style(typeof(Icon));
+            muteIconStyle.Triggers.Add(muteIconMutedTrigger);
+            muteIconStyle.Triggers.Add(muteIconUnmutedTrigger);
+            muteIcon.SetValue(StyleProperty, muteIconStyle);
+            nameGrid.Add(muteIcon);
+            
+            var deafenIcon = new Icon
+            {
+                HorizontalOptions = LayoutOptions.End,
+                Source = ImageSource.FromFile("headphones_off.png")
+            };
+            deafenIcon.SetAppThemeColor(Icon.TintColorProperty, Colors.Black, Colors.White);
+            deafenIcon.SetValue(Grid.ColumnProperty, 3);
+            deafenIcon.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
+            // This works the same as the mute icon. The icon is visible only while IsDeafened is
+            // true, and the false trigger hides it otherwise.
+            var deafenIconMutedTrigger = new DataTrigger(typeof(Icon))
+            {
+                Binding = new Binding("IsDeafened"),
+                Value = true.ToString()
+            };
+            deafenIconMutedTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = true });
+            var deafenIconUnmutedTrigger = new DataTrigger(typeof(Icon))
+            {
+                Binding = new Binding("IsDeafened"),
+                Value = false.ToString()
+            };
+            deafenIconUnmutedTrigger.Setters.Add(new Setter { Property = VisualElement.IsVisibleProperty, Value = false });
+            var deafenIconStyle = new Style(typeof(Icon));
+            deafenIconStyle.Triggers.Add(deafenIconMutedTrigger);
+            deafenIconStyle.Triggers.Add(deafenIconUnmutedTrigger);
+            deafenIcon.SetValue(StyleProperty, deafenIconStyle);
+            nameGrid.Add(deafenIcon);
+
+            border.Content = nameGrid;
+
+            return border;
+        });
+    }
+}
