@@ -5,7 +5,7 @@ namespace OpusSharp.Core.SafeHandlers
     /// <summary>
     /// Provides a safe handle for static opus decoders.
     /// </summary>
-    public sealed class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
+    public sealed partial class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
     {
         /// <summary>
         /// Initializes a new instance of <see cref="StaticOpusDecoderSafeHandle" />.
@@ -21,7 +21,7 @@ namespace OpusSharp.Core.SafeHandlers
     /// </summary>
     /// <remarks>This class extends <see cref="OpusEncoderSafeHandle"/> and is used for a static Opus encoder instance.
     /// This class is sealed and cannot be inherited further.</remarks>
-    public sealed class StaticOpusEncoderSafeHandle : OpusEncoderSafeHandle
+    public sealed partial class StaticOpusEncoderSafeHandle : OpusEncoderSafeHandle
     {
         /// <summary>
         /// Initializes a new instance of <see cref="StaticOpusEncoderSafeHandle" />.

@@ -1,6 +1,6 @@
 namespace OpusSharp.Core.SafeHandlers;
 
-public class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
+public partial class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
 {
     /// <summary>
     /// Destroys through "__Internal" so the destroy matches the binding that created the decoder.

@@ -1,6 +1,6 @@
 namespace OpusSharp.Core.SafeHandlers;
 
-public class StaticOpusEncoderSafeHandle : OpusEncoderSafeHandle
+public partial class StaticOpusEncoderSafeHandle : OpusEncoderSafeHandle
 {
     /// <summary>
     /// Destroys through "__Internal" so the destroy matches the binding that created the encoder.
