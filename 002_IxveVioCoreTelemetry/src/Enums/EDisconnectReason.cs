@@ -1,0 +1,10 @@
+namespace IxveVio.Core.Enums;
+
+public enum EDisconnectReason : byte
+{
+    ConnectionLost,
+    Left,
+    Kicked,
+    ServerStopped,
+    Rejected
+}
