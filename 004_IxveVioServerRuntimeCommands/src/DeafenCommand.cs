@@ -7,6 +7,8 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public DeafenCommand() : base("deafen")
         {
+            Add(new Argument<string>("id"));
+            SetAction(new DeafenHandler().Handle);
         }
 
         private sealed class DeafenHandler

@@ -7,6 +7,9 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public KickCommand() : base("kick")
         {
+            Add(new Argument<string>("id"));
+            Add(new Argument<string>("reason"));
+            SetAction(new KickHandler().Handle);
         }
 
         private sealed class KickHandler

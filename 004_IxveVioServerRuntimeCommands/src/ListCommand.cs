@@ -7,6 +7,7 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public ListCommand() : base("list")
         {
+            SetAction(new ListHandler().Handle);
         }
 
         [Serializable]
@@ -22,7 +23,7 @@ namespace IxveVio.Server.Runtime.Commands
             /// <summary>
             /// Maps a client dictionary entry to that client's name, which may be null.
             /// </summary>
-            internal string? GetClientName(KeyValuePair<Guid, IxveVio.Server.Clients.Client> x)
+            internal string? GetClientName(KeyValuePair<Guid, IxveVio.Network.Servers.IxveVioClient> x)
             {
                 return x.Value.Name;
             }

@@ -7,6 +7,8 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public MuteCommand() : base("mute")
         {
+            Add(new Argument<string>("id"));
+            SetAction(new MuteHandler().Handle);
         }
 
         private sealed class MuteHandler

@@ -7,6 +7,8 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public SetDescriptionCommand() : base("setdescription")
         {
+            Add(new Argument<string>("description"));
+            SetAction(new SetDescriptionHandler().Handle);
         }
 
         [Serializable]

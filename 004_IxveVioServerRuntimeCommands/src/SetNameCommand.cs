@@ -7,6 +7,8 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public SetNameCommand() : base("setname")
         {
+            Add(new Argument<string>("name"));
+            SetAction(new SetNameHandler().Handle);
         }
 
         private sealed class SetNameHandler

@@ -6,6 +6,7 @@ namespace IxveVio.Server.Runtime.Commands
     {
         public StopCommand() : base("stop")
         {
+            SetAction(new StopHandler().Handle);
         }
 
         private sealed class StopHandler
