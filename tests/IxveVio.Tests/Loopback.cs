@@ -1,5 +1,7 @@
+using IxveVio.Network.Audio;
 using IxveVio.Network.Clients;
 using IxveVio.Network.Servers;
+using OpusSharp.Core;
 
 namespace IxveVio.Tests;
 
@@ -33,6 +35,30 @@ public sealed class Loopback : IDisposable
     }
 
     public IxveVioClient ServerSide(IxveVioNetworkClient client) => Server.ClientManager.Clients[client.Id];
+
+    /// <summary>
+    /// Sends one Opus frame of a tone from one client and tells whether the other receives it.
+    /// </summary>
+    public static async Task<bool> VoiceReaches(IxveVioNetworkClient from, IxveVioNetworkClient to)
+    {
+        var received = 0;
+        void Count(Guid sender, byte[] frame) => Interlocked.Increment(ref received);
+        to.VoiceReceived += Count;
+        try
+        {
+            using var encoder = new OpusEncoder(VoicePipeline.SampleRate, 1, OpusPredefinedValues.OPUS_APPLICATION_VOIP);
+            var pcm = Enumerable.Range(0, VoicePipeline.FrameSize).Select(i => 0.5f * MathF.Sin(i / 10f)).ToArray();
+            var packet = new byte[1275];
+            from.SendVoice(packet[..encoder.Encode(pcm, VoicePipeline.FrameSize, packet, packet.Length)]);
+            var end = DateTime.UtcNow.AddMilliseconds(400);
+            while (DateTime.UtcNow < end && received == 0) await Task.Delay(10);
+            return received > 0;
+        }
+        finally
+        {
+            to.VoiceReceived -= Count;
+        }
+    }
 
     public static async Task Until(Func<bool> condition, string? what = null)
     {

@@ -89,8 +89,10 @@ public sealed class ServerProgramTests : IDisposable
         var bob = await Connect("Bob");
         Program.Execute($"mute {alice.Id}");
         await Until(() => alice.ServerMuted && bob.Entities[alice.Id].ServerMuted, "the mute");
+        Assert.False(await VoiceReaches(alice, bob));
         Program.Execute("unmute \"Alice Smith\"");
         await Until(() => !alice.ServerMuted && !bob.Entities[alice.Id].ServerMuted, "the unmute");
+        Assert.True(await VoiceReaches(alice, bob));
     }
 
     [Fact]
@@ -100,8 +102,10 @@ public sealed class ServerProgramTests : IDisposable
         var bob = await Connect("Bob");
         Program.Execute($"deafen {alice.Id}");
         await Until(() => alice.ServerDeafened && bob.Entities[alice.Id].ServerDeafened, "the deafen");
+        Assert.False(await VoiceReaches(bob, alice));
         Program.Execute("undeafen Alice");
         await Until(() => !alice.ServerDeafened && !bob.Entities[alice.Id].ServerDeafened, "the undeafen");
+        Assert.True(await VoiceReaches(bob, alice));
     }
 
     [Fact]

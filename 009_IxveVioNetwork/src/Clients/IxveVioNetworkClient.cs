@@ -68,8 +68,16 @@ public sealed class IxveVioNetworkClient : IDisposable
     public bool Deafened { get; private set; }
     public bool ServerMuted { get; private set; }
     public bool ServerDeafened { get; private set; }
+    public bool Speaking { get; private set; }
     public uint WorldId { get; private set; }
     public Position3D Position { get; private set; }
+
+    /// <summary>
+    /// Voice is full up to MinDistance and falls to nothing at MaxDistance.
+    /// </summary>
+    public float MinDistance { get; private set; }
+
+    public float MaxDistance { get; private set; }
 
     /// <summary>
     /// The other entities on the server, by id.
@@ -84,6 +92,11 @@ public sealed class IxveVioNetworkClient : IDisposable
     public event EventHandler<IxveVioNetworkEntity>? EntityUpdated;
     public event EventHandler<IxveVioNetworkEntity>? EntityRemoved;
     public event EventHandler<Context.DisconnectedEventArgs>? Disconnected;
+
+    /// <summary>
+    /// An Opus frame of another entity (its id, the frame).
+    /// </summary>
+    public event Action<Guid, byte[]>? VoiceReceived;
 
     /// <summary>
     /// Asks a server for its info without joining; null when it does not answer in time.
@@ -142,6 +155,16 @@ public sealed class IxveVioNetworkClient : IDisposable
         SendState();
     }
 
+    public void SetSpeaking(bool speaking)
+    {
+        if (Speaking == speaking) return;
+        Speaking = speaking;
+        SendState();
+    }
+
+    public void SendVoice(byte[] frame)
+        => _peer?.Send(new VoicePacket { Data = frame }.ToWriter(), DeliveryMethod.Sequenced);
+
     public void ToggleMute() => SetMuted(!Muted);
 
     public void ToggleDeafen() => SetDeafened(!Deafened);
@@ -183,7 +206,7 @@ public sealed class IxveVioNetworkClient : IDisposable
             _manager.Start();
     }
 
-    private void SendState() => Send(new PlayerStatePacket { Muted = Muted, Deafened = Deafened });
+    private void SendState() => Send(new PlayerStatePacket { Muted = Muted, Deafened = Deafened, Speaking = Speaking });
 
     private void Send(IxveVioPacket packet)
         => _peer?.Send(packet.ToWriter(), DeliveryMethod.ReliableOrdered);
@@ -200,6 +223,8 @@ public sealed class IxveVioNetworkClient : IDisposable
         {
             case HandshakeResponsePacket handshake:
                 Id = handshake.EntityId;
+                MinDistance = handshake.MinDistance;
+                MaxDistance = handshake.MaxDistance;
                 Channels = handshake.Channels;
                 ApplyInfo(handshake);
                 IsConnected = true;
@@ -219,6 +244,7 @@ public sealed class IxveVioNetworkClient : IDisposable
                 entity.Deafened = state.Deafened;
                 entity.ServerMuted = state.ServerMuted;
                 entity.ServerDeafened = state.ServerDeafened;
+                entity.Speaking = state.Speaking;
                 entity.Visible = state.Visible;
                 entity.WorldId = state.WorldId;
                 entity.Position = state.Position;
@@ -234,6 +260,8 @@ public sealed class IxveVioNetworkClient : IDisposable
                 ServerMuted = info.Muted;
                 ServerDeafened = info.Deafened;
                 PositioningType = info.PositioningType;
+                MinDistance = info.MinDistance;
+                MaxDistance = info.MaxDistance;
                 Position = info.Position;
                 StateChanged?.Invoke(this, EventArgs.Empty);
                 break;
@@ -249,6 +277,9 @@ public sealed class IxveVioNetworkClient : IDisposable
             case JoinChannelResponsePacket response:
                 if (_joins.TryRemove(response.Name, out var join))
                     join.TrySetResult(response.Success);
+                break;
+            case VoicePacket voice:
+                VoiceReceived?.Invoke(voice.SenderId, voice.Data);
                 break;
             case GenericCallbackMessage { Event: ECallbackMessageEvent.UpdateServerInfo }:
                 _ = RefreshInfoAsync(peer);

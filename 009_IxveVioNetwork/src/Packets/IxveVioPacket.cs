@@ -17,7 +17,8 @@ public enum PacketType : byte
     JoinChannel,
     JoinChannelResponse,
     Disconnect,
-    GenericCallback
+    GenericCallback,
+    Voice
 }
 
 /// <summary>
@@ -65,6 +66,7 @@ public abstract class IxveVioPacket : INetSerializable
             PacketType.JoinChannelResponse => new JoinChannelResponsePacket(),
             PacketType.Disconnect => new DisconnectPacket(),
             PacketType.GenericCallback => new GenericCallbackMessage(),
+            PacketType.Voice => new VoicePacket(),
             _ => null
         };
         try

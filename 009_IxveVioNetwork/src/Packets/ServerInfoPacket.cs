@@ -45,18 +45,22 @@ public class ServerInfoPacket : IxveVioPacket
 
 /// <summary>
 /// Sent to a client when it joins, and again when the server's info changes: the server's info,
-/// the client's own entity id and the channels it can join.
+/// the client's own entity id, its hearing distances and the channels it can join.
 /// </summary>
 public sealed class HandshakeResponsePacket : ServerInfoPacket
 {
     public override PacketType Type => PacketType.HandshakeResponse;
     public Guid EntityId { get; set; }
+    public float MinDistance { get; set; }
+    public float MaxDistance { get; set; }
     public List<Channel> Channels { get; set; } = [];
 
     public override void Serialize(NetDataWriter writer)
     {
         base.Serialize(writer);
         writer.Put(EntityId);
+        writer.Put(MinDistance);
+        writer.Put(MaxDistance);
         writer.Put(Channels.Count);
         foreach (var channel in Channels)
         {
@@ -69,6 +73,8 @@ public sealed class HandshakeResponsePacket : ServerInfoPacket
     {
         base.Deserialize(reader);
         EntityId = reader.GetGuid();
+        MinDistance = reader.GetFloat();
+        MaxDistance = reader.GetFloat();
         var count = reader.GetInt();
         Channels = [];
         for (var i = 0; i < count; i++)

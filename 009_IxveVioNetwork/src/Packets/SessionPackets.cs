@@ -28,6 +28,7 @@ public sealed class EntityStatePacket : IxveVioPacket
     public bool Deafened { get; set; }
     public bool ServerMuted { get; set; }
     public bool ServerDeafened { get; set; }
+    public bool Speaking { get; set; }
     public bool Visible { get; set; }
     public uint WorldId { get; set; }
     public Position3D Position { get; set; }
@@ -41,6 +42,7 @@ public sealed class EntityStatePacket : IxveVioPacket
         writer.Put(Deafened);
         writer.Put(ServerMuted);
         writer.Put(ServerDeafened);
+        writer.Put(Speaking);
         writer.Put(Visible);
         writer.Put(WorldId);
         writer.PutPosition(Position);
@@ -55,6 +57,7 @@ public sealed class EntityStatePacket : IxveVioPacket
         Deafened = reader.GetBool();
         ServerMuted = reader.GetBool();
         ServerDeafened = reader.GetBool();
+        Speaking = reader.GetBool();
         Visible = reader.GetBool();
         WorldId = reader.GetUInt();
         Position = reader.GetPosition();
@@ -72,24 +75,49 @@ public sealed class EntityRemovePacket : IxveVioPacket
 }
 
 /// <summary>
-/// A client's own mute and deafen state, sent to the server when the user toggles them.
+/// A client's own mute, deafen and speaking state, sent to the server when one changes.
 /// </summary>
 public sealed class PlayerStatePacket : IxveVioPacket
 {
     public override PacketType Type => PacketType.PlayerState;
     public bool Muted { get; set; }
     public bool Deafened { get; set; }
+    public bool Speaking { get; set; }
 
     public override void Serialize(NetDataWriter writer)
     {
         writer.Put(Muted);
         writer.Put(Deafened);
+        writer.Put(Speaking);
     }
 
     public override void Deserialize(NetDataReader reader)
     {
         Muted = reader.GetBool();
         Deafened = reader.GetBool();
+        Speaking = reader.GetBool();
+    }
+}
+
+/// <summary>
+/// One Opus frame of a speaker; the server fills in the sender when it passes it on.
+/// </summary>
+public sealed class VoicePacket : IxveVioPacket
+{
+    public override PacketType Type => PacketType.Voice;
+    public Guid SenderId { get; set; }
+    public byte[] Data { get; set; } = [];
+
+    public override void Serialize(NetDataWriter writer)
+    {
+        writer.Put(SenderId);
+        writer.PutBytesWithLength(Data);
+    }
+
+    public override void Deserialize(NetDataReader reader)
+    {
+        SenderId = reader.GetGuid();
+        Data = reader.GetBytesWithLength();
     }
 }
 

@@ -100,6 +100,7 @@ public sealed class IxveVioClient
         Deafened = Entity.Deafened,
         ServerMuted = Entity.ServerMuted,
         ServerDeafened = Entity.ServerDeafened,
+        Speaking = Entity.Speaking,
         Visible = listener == this || listener.Entity.CanReach(Entity, listener.MaxDistance),
         WorldId = Entity.WorldId,
         Position = Entity.Position,

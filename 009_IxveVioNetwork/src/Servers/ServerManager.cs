@@ -73,7 +73,13 @@ public sealed class ServerManager
     }
 
     private HandshakeResponsePacket CreateHandshake(IxveVioClient client)
-        => FillInfo(new HandshakeResponsePacket { EntityId = client.ID, Channels = _server.IxveVioWorlds.Channels });
+        => FillInfo(new HandshakeResponsePacket
+        {
+            EntityId = client.ID,
+            MinDistance = client.MinDistance,
+            MaxDistance = client.MaxDistance,
+            Channels = _server.IxveVioWorlds.Channels
+        });
 
     private void OnReceiveUnconnected(IPEndPoint endPoint, NetPacketReader reader, UnconnectedMessageType type)
     {
@@ -109,7 +115,14 @@ public sealed class ServerManager
             case PlayerStatePacket state:
                 client.Entity.Muted = state.Muted;
                 client.Entity.Deafened = state.Deafened;
+                client.Entity.Speaking = state.Speaking;
                 _server.ClientManager.BroadcastEntity(client);
+                break;
+            case VoicePacket voice:
+                var forward = new VoicePacket { SenderId = client.ID, Data = voice.Data };
+                foreach (var listener in _server.ClientManager.Clients.Values)
+                    if (client.IsHeardBy(listener))
+                        listener.Send(forward, DeliveryMethod.Sequenced);
                 break;
             case JoinChannelPacket join:
                 var joined = _server.IxveVioWorlds.TryJoin(client, join.Name, join.Password);
