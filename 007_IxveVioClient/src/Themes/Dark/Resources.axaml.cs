@@ -26,6 +26,6 @@ namespace IxveVio.Client.Themes.Dark;
 
         private void InitializeComponent(Resources d)
         {
-            AvaloniaXamlLoader.Load(d);
+            AvaloniaXamlLoader.Load(this);
         }
     }
