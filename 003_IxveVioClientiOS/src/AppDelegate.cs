@@ -2,6 +2,7 @@ using System;
 using Avalonia;
 using Avalonia.iOS;
 using Foundation;
+using IxveVio.Client.Services;
 
 namespace IxveVio.Client.iOS;
 
@@ -15,9 +16,11 @@ public class AppDelegate : AvaloniaAppDelegate<App>
     {
         // Subscribing in the constructor hooks errors before the Avalonia app starts.
         AppDomain.CurrentDomain.UnhandledException += CurrentDomainOnUnhandledException;
+        App.HotKeyService = new NativeHotKeyService();
     }
 
     private static void CurrentDomainOnUnhandledException(object sender, UnhandledExceptionEventArgs e)
     {
+        CrashLogs.Write(SettingsService.DefaultFolder, (Exception)e.ExceptionObject);
     }
 }
