@@ -6,5 +6,6 @@ public enum EDisconnectReason : byte
     Left,
     Kicked,
     ServerStopped,
-    Rejected
+    Rejected,
+    Unreachable
 }

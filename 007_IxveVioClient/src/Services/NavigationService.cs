@@ -65,8 +65,8 @@ public sealed class NavigationService(MainViewModel main, AppServices services)
                 break;
             case VoiceStartNavigationData start:
                 var session = new IxveVioService(services);
-                Open(new VoiceNavigationData(session));
                 _ = session.ConnectAsync(start);
+                Open(new VoiceNavigationData(session));
                 break;
             case VoiceNavigationData voice:
                 Navigate(new VoiceViewModel(services, voice.IxveVioService));

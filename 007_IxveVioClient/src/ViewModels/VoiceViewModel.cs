@@ -43,6 +43,7 @@ public partial class VoiceViewModel : ObservableObject
     }
 
     public ObservableCollection<EntityDataViewModel> Entities { get; } = [];
+    public IxveVioService Session => _session;
 
     partial void OnSelectedEntityChanged(EntityDataViewModel? value)
     {
@@ -81,7 +82,7 @@ public partial class VoiceViewModel : ObservableObject
             EVoiceStatus.Connected => (string.IsNullOrEmpty(client.Titles) ? "Voice.Status.Connected" : client.Titles, client.ServerName),
             _ => ("Voice.Status.Disconnected", _session.DisconnectReason is { } reason
                 ? string.IsNullOrEmpty(reason.Message) ? $"Voice.Reason.{reason.Reason}" : reason.Message
-                : "Voice.Reason.NoAnswer")
+                : "Voice.Reason.Unreachable")
         };
         if (_session.Status == EVoiceStatus.Disconnected) Entities.Clear();
     }

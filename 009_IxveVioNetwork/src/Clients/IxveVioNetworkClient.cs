@@ -318,8 +318,10 @@ public sealed class IxveVioNetworkClient : IDisposable
             {
                 DisconnectReason.DisconnectPeerCalled => EDisconnectReason.Left,
                 DisconnectReason.ConnectionRejected => EDisconnectReason.Rejected,
+                DisconnectReason.ConnectionFailed or DisconnectReason.HostUnreachable or
+                    DisconnectReason.NetworkUnreachable or DisconnectReason.UnknownHost => EDisconnectReason.Unreachable,
                 _ => EDisconnectReason.ConnectionLost
-            }, info.Reason.ToString());
+            }, null);
         Disconnected?.Invoke(this, args);
     }
 }
