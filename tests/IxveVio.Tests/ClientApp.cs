@@ -35,6 +35,7 @@ public static class ClientApp
     }, CancellationToken.None).GetAwaiter().GetResult();
 
     /// <summary>
+    /// (Tests of the one App, and of the static server Program, share the collection "Program".)
     /// A fresh start: no settings file, new services and main view model (on the UI thread).
     /// </summary>
     public static (AppServices Services, MainViewModel Main) StartFresh()

@@ -14,7 +14,7 @@ using ClientServer = IxveVio.Client.Models.Settings.Server;
 
 namespace IxveVio.Tests;
 
-[Collection("Client")]
+[Collection("Program")]
 public class ClientServersTests
 {
     private static IReadOnlyList<string> Messages(Window window)

@@ -18,7 +18,7 @@ using ClientServer = IxveVio.Client.Models.Settings.Server;
 
 namespace IxveVio.Tests;
 
-[Collection("Client")]
+[Collection("Program")]
 public class ClientShellTests
 {
     [Fact]

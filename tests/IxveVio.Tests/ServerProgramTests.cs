@@ -12,6 +12,7 @@ namespace IxveVio.Tests;
 /// <summary>
 /// The server program as its start builds it, driven through its console lines.
 /// </summary>
+[Collection("Program")]
 public sealed class ServerProgramTests : IDisposable
 {
     private readonly string _folder = Directory.CreateTempSubdirectory("ixvevio-server").FullName;
