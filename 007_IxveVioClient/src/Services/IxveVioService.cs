@@ -60,6 +60,7 @@ public sealed class IxveVioService : IDisposable
         _services.HotKeys.ActionChanged += OnHotKey;
         try
         {
+            Pipeline.Preprocessors.AddRange(Preprocessors.Create(_audio));
             Pipeline.Start();
         }
         catch (Exception e) when (e is InvalidOperationException or SoundFlow.Backends.MiniAudio.MiniaudioException)

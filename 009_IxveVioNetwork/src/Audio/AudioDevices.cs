@@ -2,6 +2,8 @@ using IxveVio.Core.Models;
 using SoundFlow.Abstracts;
 using SoundFlow.Abstracts.Devices;
 using SoundFlow.Backends.MiniAudio;
+using SoundFlow.Backends.MiniAudio.Devices;
+using SoundFlow.Backends.MiniAudio.Enums;
 using SoundFlow.Enums;
 using SoundFlow.Structs;
 
@@ -28,11 +30,22 @@ public sealed class AudioDevices : IDisposable
 
     /// <summary>
     /// Starts capture on the chosen device (else the first listed), handing it every block of
-    /// samples.
+    /// samples; unprocessed asks the platforms that offer it for raw input.
     /// </summary>
-    public AudioCaptureDevice StartCapture(string? product, Action<ReadOnlySpan<float>> onSamples)
+    public AudioCaptureDevice StartCapture(string? product, Action<ReadOnlySpan<float>> onSamples, bool unprocessed = false)
     {
-        var device = _engine.InitializeCaptureDevice(Pick(_engine.CaptureDevices, product), Format);
+        var config = new MiniAudioDeviceConfig
+        {
+            AAudio = new AAudioSettings
+            {
+                InputPreset = unprocessed ? AAudioInputPreset.Unprocessed : AAudioInputPreset.VoiceCommunication
+            },
+            OpenSL = new OpenSlSettings
+            {
+                RecordingPreset = unprocessed ? OpenSlRecordingPreset.VoiceUnprocessed : OpenSlRecordingPreset.VoiceCommunication
+            }
+        };
+        var device = _engine.InitializeCaptureDevice(Pick(_engine.CaptureDevices, product), Format, config);
         device.OnAudioProcessed += (samples, _) => onSamples(samples);
         device.Start();
         return device;

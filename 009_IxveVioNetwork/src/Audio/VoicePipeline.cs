@@ -16,6 +16,7 @@ public sealed class VoicePipeline : IDisposable
     public const int SampleRate = 48000;
     public const int FrameSize = SampleRate / 50;
     private const int MaxPacketBytes = 1275;
+    private const int CueLength = SampleRate / 10;
 
     private readonly IxveVioNetworkClient _client;
     private readonly OpusEncoder _encoder = new(SampleRate, 1, OpusPredefinedValues.OPUS_APPLICATION_VOIP);
@@ -26,6 +27,9 @@ public sealed class VoicePipeline : IDisposable
     private readonly ConcurrentDictionary<Guid, Speaker> _speakers = new();
     private int _captureCount;
     private int _mixPosition = FrameSize;
+    private bool _pushToTalkHeld;
+    private int _cueSamples;
+    private float _cueFrequency;
     private AudioDevices? _devices;
     private AudioCaptureDevice? _capture;
     private AudioPlaybackDevice? _playback;
@@ -40,9 +44,26 @@ public sealed class VoicePipeline : IDisposable
     public VoiceSettings Settings { get; }
 
     /// <summary>
-    /// Held push-to-talk key; only read while Settings.PushToTalk is on.
+    /// Held push-to-talk key; only read while Settings.PushToTalk is on. With the cue on, pressing
+    /// plays a high tone and releasing a low one.
     /// </summary>
-    public bool PushToTalkHeld { get; set; }
+    public bool PushToTalkHeld
+    {
+        get => _pushToTalkHeld;
+        set
+        {
+            if (_pushToTalkHeld == value) return;
+            _pushToTalkHeld = value;
+            if (!Settings.PushToTalk || !Settings.PlayPushToTalkCue) return;
+            _cueFrequency = value ? 880f : 660f;
+            _cueSamples = CueLength;
+        }
+    }
+
+    /// <summary>
+    /// Run on every captured frame, in order, after the input volume.
+    /// </summary>
+    public List<IVoicePreprocessor> Preprocessors { get; } = [];
 
     /// <summary>
     /// The last frame's peak level after the input volume, from 0 to 1.
@@ -57,7 +78,7 @@ public sealed class VoicePipeline : IDisposable
     public void Start()
     {
         _devices = new AudioDevices();
-        _capture = _devices.StartCapture(Settings.InputDevice, ProcessCapture);
+        _capture = _devices.StartCapture(Settings.InputDevice, ProcessCapture, Settings.DisableHardwarePreprocessors);
         _playback = _devices.StartPlayback(Settings.OutputDevice, ReadOutput);
     }
 
@@ -135,8 +156,14 @@ public sealed class VoicePipeline : IDisposable
                 mix[i] += _decoded[i] * gain;
         }
 
-        for (var i = 0; i < mix.Length; i++)
+        for (var i = 0; i < mix.Length; i++, _cueSamples--)
+        {
+            if (_cueSamples > 0)
+                mix[i] += 0.2f * MathF.Sin(2 * MathF.PI * _cueFrequency * _cueSamples / SampleRate);
             mix[i] = Clip(mix[i] * Settings.OutputVolume);
+        }
+
+        if (_cueSamples < 0) _cueSamples = 0;
     }
 
     public void Dispose()
@@ -145,16 +172,18 @@ public sealed class VoicePipeline : IDisposable
         _client.VoiceReceived -= OnVoiceReceived;
         _encoder.Dispose();
         foreach (var speaker in _speakers.Values) speaker.Decoder.Dispose();
+        foreach (var preprocessor in Preprocessors) preprocessor.Dispose();
     }
 
     private void ProcessFrame(float[] frame)
     {
-        var peak = 0f;
         for (var i = 0; i < frame.Length; i++)
-        {
             frame[i] *= Settings.InputVolume;
-            peak = Math.Max(peak, Math.Abs(frame[i]));
-        }
+        foreach (var preprocessor in Preprocessors)
+            preprocessor.Process(frame, _mixFrame);
+        var peak = 0f;
+        foreach (var sample in frame)
+            peak = Math.Max(peak, Math.Abs(sample));
 
         InputLevel = Math.Min(1f, peak);
         IsDetectingVoice = InputLevel >= Settings.Sensitivity;

@@ -26,6 +26,16 @@ public sealed class VoiceSettings
     public float Sensitivity { get; set; } = 0.05f;
 
     public bool PushToTalk { get; set; }
+
+    /// <summary>
+    /// A short tone in the output when push-to-talk is pressed and released.
+    /// </summary>
+    public bool PlayPushToTalkCue { get; set; }
+
+    /// <summary>
+    /// Asks the system for unprocessed capture (no voice-call processing of its own).
+    /// </summary>
+    public bool DisableHardwarePreprocessors { get; set; }
     public float OutputVolume { get; set; } = 1f;
     public EAudioClipper Clipper { get; set; } = EAudioClipper.Hard;
     public int JitterBufferMs { get; set; } = 60;

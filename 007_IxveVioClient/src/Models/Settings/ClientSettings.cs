@@ -56,6 +56,8 @@ public partial class AudioSettings : ObservableObject
         voice.InputVolume = InputVolume;
         voice.Sensitivity = MicrophoneSensitivity;
         voice.PushToTalk = PushToTalk;
+        voice.PlayPushToTalkCue = PlayPttCue;
+        voice.DisableHardwarePreprocessors = DisableHardwarePreprocessors;
         voice.OutputVolume = OutputVolume;
         voice.Clipper = AudioClipper;
         voice.JitterBufferMs = JitterBufferMs;

@@ -132,6 +132,7 @@ public partial class InputSettingsViewModel : ObservableObject
         _services.Settings.Settings.AudioSettings.CopyTo(voice);
         _testClient = new IxveVioNetworkClient();
         _test = new VoicePipeline(_testClient, voice);
+        _test.Preprocessors.AddRange(Preprocessors.Create(_services.Settings.Settings.AudioSettings));
         _test.Start();
         _levelTimer = new DispatcherTimer(TimeSpan.FromMilliseconds(50), DispatcherPriority.Background, (_, _) =>
         {
