@@ -10,4 +10,5 @@ public sealed class AppServices(SettingsService settings, HotKeyService hotKeys)
     public NavigationService Navigation { get; internal set; } = null!;
     public ThemeService Themes { get; } = new();
     public ServerHost ServerHost { get; } = new(settings.Folder);
+    public TelemetryService Telemetry { get; } = new(settings);
 }

@@ -30,6 +30,11 @@ public partial class MainViewModel : ObservableObject
     }
 
     /// <summary>
+    /// The telemetry this start sends (done at once without consent).
+    /// </summary>
+    public Task Telemetry { get; set; } = Task.CompletedTask;
+
+    /// <summary>
     /// False while a modal waits for a choice (the backdrop does not close it).
     /// </summary>
     public bool CanDismissModal { get; set; } = true;
@@ -49,6 +54,8 @@ public partial class MainViewModel : ObservableObject
         _services.Navigation.Home();
         if (settings.TelemetryConsent is null)
             _services.Navigation.PushModal(new TelemetryConsentViewModel(_services), false);
+        else
+            Telemetry = _services.Telemetry.SendStartAsync();
     }
 
     private void OnAppearanceChanged(object? sender, PropertyChangedEventArgs e)

@@ -18,6 +18,11 @@ public partial class ClientSettings : ObservableObject
 
     [ObservableProperty] private string _playerName = Environment.UserName;
 
+    /// <summary>
+    /// Where telemetry goes (the endpoint's base address).
+    /// </summary>
+    [ObservableProperty] private string _telemetryAddress = "http://127.0.0.1:5080/";
+
     public ObservableCollection<Server> Servers { get; set; } = [];
     public AppearanceSettings AppearanceSettings { get; set; } = new();
     public AudioSettings AudioSettings { get; set; } = new();

@@ -19,5 +19,6 @@ public partial class TelemetryConsentViewModel(AppServices services)
         services.Settings.Settings.TelemetryConsent = consent;
         services.Settings.Save();
         services.Navigation.CloseModal();
+        if (consent) _ = services.Telemetry.SendStartAsync();
     }
 }
