@@ -181,9 +181,10 @@ public sealed class VoicePipeline : IDisposable
             frame[i] *= Settings.InputVolume;
         foreach (var preprocessor in Preprocessors)
             preprocessor.Process(frame, _mixFrame);
+        // A sample that is no number (a device that leaves its buffer unwritten) is not counted.
         var peak = 0f;
         foreach (var sample in frame)
-            peak = Math.Max(peak, Math.Abs(sample));
+            if (Math.Abs(sample) > peak) peak = Math.Abs(sample);
 
         InputLevel = Math.Min(1f, peak);
         IsDetectingVoice = InputLevel >= Settings.Sensitivity;
