@@ -194,11 +194,10 @@ public sealed class IxveVioNetworkClient : IDisposable
             _manager.DisconnectPeer(_peer);
     }
 
-    public void Dispose()
-    {
-        Disconnect();
-        _manager.Stop();
-    }
+    /// <summary>
+    /// Ends the connection quietly: the server is told, Disconnected is not raised.
+    /// </summary>
+    public void Dispose() => _manager.Stop(true);
 
     private void EnsureStarted()
     {
