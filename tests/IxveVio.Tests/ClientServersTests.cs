@@ -177,26 +177,7 @@ public class ClientServersTests
             var session = voice.Session;
             session.Pipeline.Stop();
             using var talker = new VoicePipeline(bob, new VoiceSettings());
-            var tone = Enumerable.Range(0, VoicePipeline.FrameSize * 10).Select(i => 0.5f * MathF.Sin(i / 10f)).ToArray();
-            var mix = new float[VoicePipeline.FrameSize];
-
-            async Task<float> PeakOfNextFrames()
-            {
-                var received = 0;
-                void Count(Guid s, byte[] f) => Interlocked.Increment(ref received);
-                session.Client.VoiceReceived += Count;
-                talker.ProcessCapture(tone);
-                await Until(() => received == 10, "the frames");
-                session.Client.VoiceReceived -= Count;
-                var peak = 0f;
-                for (var i = 0; i < 10; i++)
-                {
-                    session.Pipeline.MixFrame(mix);
-                    if (i >= 4) peak = Math.Max(peak, mix.Max(Math.Abs));
-                }
-
-                return peak;
-            }
+            Task<float> PeakOfNextFrames() => PeakOfMixedTone(talker, session.Client, session.Pipeline, 10, 0.5f);
 
             var full = await PeakOfNextFrames();
             Assert.InRange(full, 0.3f, 0.7f);

@@ -60,6 +60,32 @@ public sealed class Loopback : IDisposable
         }
     }
 
+    /// <summary>
+    /// Has talker say a tone of the given frames, waits until listener received them all, then
+    /// mixes them in mixer (the listener's pipeline, its devices stopped) and returns the loudest
+    /// sample after the first two frames.
+    /// </summary>
+    public static async Task<float> PeakOfMixedTone(VoicePipeline talker, IxveVioNetworkClient listener, VoicePipeline mixer,
+        int frames, float amplitude)
+    {
+        var received = 0;
+        void Count(Guid sender, byte[] frame) => Interlocked.Increment(ref received);
+        listener.VoiceReceived += Count;
+        talker.ProcessCapture(Enumerable.Range(0, VoicePipeline.FrameSize * frames)
+            .Select(i => amplitude * MathF.Sin(i / 10f)).ToArray());
+        await Until(() => received == frames, "the frames");
+        listener.VoiceReceived -= Count;
+        var mix = new float[VoicePipeline.FrameSize];
+        var peak = 0f;
+        for (var i = 0; i < frames; i++)
+        {
+            mixer.MixFrame(mix);
+            if (i >= 2) peak = Math.Max(peak, mix.Max(Math.Abs));
+        }
+
+        return peak;
+    }
+
     public static async Task Until(Func<bool> condition, string? what = null)
     {
         var end = DateTime.UtcNow + Wait;

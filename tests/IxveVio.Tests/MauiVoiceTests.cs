@@ -115,25 +115,7 @@ public class MauiVoiceTests
         pipeline.Stop();
         await Until(() => loop.ServerSide(bob).Entity is { Muted: false, ServerDeafened: false }, "Bob to talk again");
         using var talker = new VoicePipeline(bob, new VoiceSettings());
-        var tone = Enumerable.Range(0, VoicePipeline.FrameSize * 4).Select(i => 0.4f * MathF.Sin(i / 10f)).ToArray();
-        var mix = new float[VoicePipeline.FrameSize];
-        async Task<float> Peak()
-        {
-            var received = 0;
-            void Count(Guid s, byte[] f) => Interlocked.Increment(ref received);
-            host.Services.GetRequiredService<VCService>().VCClient!.VoiceReceived += Count;
-            talker.ProcessCapture(tone);
-            await Until(() => received == 4, "the frames");
-            host.Services.GetRequiredService<VCService>().VCClient!.VoiceReceived -= Count;
-            var peak = 0f;
-            for (var i = 0; i < 4; i++)
-            {
-                pipeline.MixFrame(mix);
-                if (i >= 2) peak = Math.Max(peak, mix.Max(Math.Abs));
-            }
-
-            return peak;
-        }
+        Task<float> Peak() => PeakOfMixedTone(talker, host.Services.GetRequiredService<VCService>().VCClient!, pipeline, 4, 0.4f);
 
         participant.Volume = 2f;
         pipeline.Settings.Clipper = EAudioClipper.None;
