@@ -46,18 +46,13 @@ public sealed class IxveVioNetworkClient : IDisposable
         _listener.NetworkReceiveUnconnectedEvent += OnReceiveUnconnected;
         _listener.NetworkReceiveEvent += OnReceive;
         _listener.PeerDisconnectedEvent += OnPeerDisconnected;
-        _listener.NetworkLatencyUpdateEvent += (_, latency) => Latency = latency;
     }
 
     public bool IsConnected { get; private set; }
     public Guid Id { get; private set; }
-    public string Name { get; private set; } = string.Empty;
     public string ServerName { get; private set; } = string.Empty;
     public string ServerDescription { get; private set; } = string.Empty;
-    public string ServerVersion { get; private set; } = string.Empty;
-    public EPositioningType PositioningType { get; private set; }
     public IReadOnlyList<Channel> Channels { get; private set; } = [];
-    public int Latency { get; private set; }
 
     /// <summary>
     /// The title the server set for this client.
@@ -129,7 +124,6 @@ public sealed class IxveVioNetworkClient : IDisposable
     public async Task<bool> ConnectAsync(string host, int port, string name, TimeSpan timeout)
     {
         EnsureStarted();
-        Name = name;
         _handshake = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
         _peer = _manager.Connect(host, port, new LoginPacket { Name = name }.ToWriter());
         try
@@ -258,7 +252,6 @@ public sealed class IxveVioNetworkClient : IDisposable
                 Titles = info.Titles;
                 ServerMuted = info.Muted;
                 ServerDeafened = info.Deafened;
-                PositioningType = info.PositioningType;
                 MinDistance = info.MinDistance;
                 MaxDistance = info.MaxDistance;
                 Position = info.Position;
@@ -299,8 +292,6 @@ public sealed class IxveVioNetworkClient : IDisposable
     {
         ServerName = info.Name;
         ServerDescription = info.Description;
-        ServerVersion = info.Version;
-        PositioningType = info.PositioningType;
         StateChanged?.Invoke(this, EventArgs.Empty);
     }
 
