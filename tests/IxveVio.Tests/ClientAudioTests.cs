@@ -181,7 +181,6 @@ public class ClientAudioTests
             Assert.Equal("F9", ClientApp.Restart().Services.Settings.Settings.HotKeys[HotKeyAction.Mute]);
 
             services.Settings.Settings.AudioSettings.PushToTalk = true;
-            services.HotKeys.Bindings = () => services.Settings.Settings.HotKeys;
             var voice = await Session(services, loop);
             window.KeyPress(Key.F9, RawInputModifiers.None, PhysicalKey.F9, null);
             Assert.True(voice.Session.Client.Muted);
