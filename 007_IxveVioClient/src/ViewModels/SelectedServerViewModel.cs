@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IxveVio.Client.Locales;
@@ -42,14 +41,7 @@ public partial class SelectedServerViewModel : ObservableObject, IShownPage
 
     public async Task RefreshAsync(IxveVioNetworkClient client)
     {
-        ServerInfo? info = null;
-        try
-        {
-            info = await client.RequestInfoAsync(SelectedServer.Ip, SelectedServer.Port, TimeSpan.FromSeconds(2));
-        }
-        catch (SocketException)
-        {
-        }
+        var info = await client.RequestInfoAsync(SelectedServer.Ip, SelectedServer.Port, TimeSpan.FromSeconds(2));
 
         CanConnect = info is not null;
         StatusInfo = Localizer.Get(info is null ? "SelectedServer.Offline" : "SelectedServer.Online");

@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IxveVio.Client.Locales;
@@ -47,16 +46,8 @@ public abstract partial class ServerFormViewModel(AppServices services, Server s
         {
             Server.Ip = Server.Ip.Trim();
             Server.Port = (int)Port.Value;
-            ServerInfo? info = null;
-            try
-            {
-                using var client = new IxveVioNetworkClient();
-                info = await client.RequestInfoAsync(Server.Ip, Server.Port, TimeSpan.FromSeconds(2));
-            }
-            catch (SocketException)
-            {
-            }
-
+            using var client = new IxveVioNetworkClient();
+            var info = await client.RequestInfoAsync(Server.Ip, Server.Port, TimeSpan.FromSeconds(2));
             Server.Name = info?.Name ?? $"{Server.Ip}:{Server.Port}";
             return true;
         }

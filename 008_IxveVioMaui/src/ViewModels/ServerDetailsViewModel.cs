@@ -1,4 +1,3 @@
-using System.Net.Sockets;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CommunityToolkit.Mvvm.Messaging;
@@ -34,15 +33,8 @@ public partial class ServerDetailsViewModel : ObservableObject
 
     public async Task RefreshAsync()
     {
-        ServerInfo? info = null;
-        try
-        {
-            using var client = new IxveVioNetworkClient();
-            info = await client.RequestInfoAsync(Server.IP, Server.Port, TimeSpan.FromSeconds(2));
-        }
-        catch (SocketException)
-        {
-        }
+        using var client = new IxveVioNetworkClient();
+        var info = await client.RequestInfoAsync(Server.IP, Server.Port, TimeSpan.FromSeconds(2));
 
         PingDetails = info is null
             ? "Offline"

@@ -1,6 +1,7 @@
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Net;
+using System.Net.Sockets;
 using IxveVio.Core;
 using IxveVio.Core.Enums;
 using IxveVio.Core.Network;
@@ -94,12 +95,22 @@ public sealed class IxveVioNetworkClient : IDisposable
     public event Action<Guid, byte[]>? VoiceReceived;
 
     /// <summary>
-    /// Asks a server for its info without joining; null when it does not answer in time.
+    /// Asks a server for its info without joining; null when it does not answer in time (or its
+    /// host name does not resolve).
     /// </summary>
     public async Task<ServerInfo?> RequestInfoAsync(string host, int port, TimeSpan timeout)
     {
         EnsureStarted();
-        var endPoint = NetUtils.MakeEndPoint(host, port);
+        IPEndPoint endPoint;
+        try
+        {
+            endPoint = NetUtils.MakeEndPoint(host, port);
+        }
+        catch (SocketException)
+        {
+            return null;
+        }
+
         var request = _infoRequests.GetOrAdd(endPoint,
             _ => new TaskCompletionSource<ServerInfoPacket>(TaskCreationOptions.RunContinuationsAsynchronously));
         var watch = Stopwatch.StartNew();
