@@ -31,10 +31,7 @@ public sealed class ClientManager
     {
         Clients[client.ID] = client;
         client.PositionUpdated += OnPositionUpdated;
-        foreach (var other in Clients.Values)
-            if (other != client)
-                client.Send(other.StateFor(client), DeliveryMethod.ReliableOrdered);
-        BroadcastEntity(client);
+        OnPositionUpdated(client);
     }
 
     internal void Remove(IxveVioClient client)
@@ -45,7 +42,7 @@ public sealed class ClientManager
     }
 
     /// <summary>
-    /// A move changes how the others see the client and how the client sees them.
+    /// A join or a move changes how the others see the client and how the client sees them.
     /// </summary>
     private void OnPositionUpdated(IxveVioClient client)
     {
