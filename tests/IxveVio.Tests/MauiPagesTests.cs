@@ -18,7 +18,7 @@ public class MauiPagesTests
 {
     public static ExampleHost StartHost(DeviceIdiom idiom)
     {
-        File.Delete(StorageService.FilePath);
+        if (File.Exists(StorageService.FilePath)) File.Delete(StorageService.FilePath);
         return new ExampleHost(idiom);
     }
 
