@@ -1,4 +1,7 @@
+using Avalonia;
 using Avalonia.Controls;
+using Avalonia.Headless;
+using Avalonia.Input;
 using Avalonia.Threading;
 using Avalonia.VisualTree;
 using IxveVio.Client.Models;
@@ -84,7 +87,12 @@ public class ClientServersTests
             var window = ClientApp.Show(main);
             var server = new ClientServer { Name = "Loop", Ip = "127.0.0.1", Port = loop.Port };
             services.Settings.Settings.Servers.Add(server);
-            new ServersViewModel(services).OpenCommand.Execute(server);
+            services.Navigation.CloseModal();
+            Dispatcher.UIThread.RunJobs();
+            var card = window.GetVisualDescendants().OfType<Border>().Single(b => b.Classes.Contains("server-card"));
+            var at = card.TranslatePoint(card.Bounds.Center - card.Bounds.Position, window)!.Value;
+            window.MouseDown(at, MouseButton.Left);
+            window.MouseUp(at, MouseButton.Left);
             var selected = Assert.IsType<SelectedServerViewModel>(main.Content);
 
             await Until(() => selected.CanConnect, "the server's answer");
