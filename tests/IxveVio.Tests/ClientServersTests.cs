@@ -47,10 +47,13 @@ public class ClientServersTests
             Assert.Empty(services.Settings.Settings.Servers);
 
             add.Port = loop.Port;
-            var adding = add.AddServerCommand.ExecuteAsync(null);
-            Assert.True(add.IsBusy);
-            await adding;
-            Assert.False(add.IsBusy);
+            var busy = new List<bool>();
+            add.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName == nameof(add.IsBusy)) busy.Add(add.IsBusy);
+            };
+            await add.AddServerCommand.ExecuteAsync(null);
+            Assert.Equal([true, false], busy);
             Assert.Same(home, main.Content);
             var saved = Assert.Single(ClientApp.Restart().Services.Settings.Settings.Servers);
             Assert.Equal(("Loop Server", "127.0.0.1", loop.Port), (saved.Name, saved.Ip, saved.Port));

@@ -33,6 +33,7 @@ public sealed class IxveVioNetworkClient : IDisposable
     private readonly LiteNetManager _manager;
     private readonly ConcurrentDictionary<IPEndPoint, TaskCompletionSource<ServerInfoPacket>> _infoRequests = new();
     private readonly ConcurrentDictionary<string, TaskCompletionSource<bool>> _joins = new();
+    private readonly Lock _stateLock = new();
     private TaskCompletionSource<bool>? _handshake;
     private LiteNetPeer? _peer;
 
@@ -210,7 +211,14 @@ public sealed class IxveVioNetworkClient : IDisposable
             _manager.Start();
     }
 
-    private void SendState() => Send(new PlayerStatePacket { Muted = Muted, Deafened = Deafened, Speaking = Speaking });
+    /// <summary>
+    /// Reads the flags and sends them in one step: the UI thread (mute, deafen) and the audio
+    /// thread (speaking) both call it, and the last packet sent must hold the latest flags.
+    /// </summary>
+    private void SendState()
+    {
+        lock (_stateLock) Send(new PlayerStatePacket { Muted = Muted, Deafened = Deafened, Speaking = Speaking });
+    }
 
     private void Send(IxveVioPacket packet)
         => _peer?.Send(packet.ToWriter(), DeliveryMethod.ReliableOrdered);
