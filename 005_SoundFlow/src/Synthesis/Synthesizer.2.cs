@@ -145,7 +145,7 @@ public sealed partial class Synthesizer : SoundComponent, IMidiControllable
                 // Each voice slice goes through the effects on its own, and the result is written
                 // back to the same slice.
                 audioBuffer.AsSpan(buffer.Length * i, buffer.Length).CopyTo(copies);
-                ProcessEffects(copies, channels);
+                ProcessEffects(copies.AsSpan(0, buffer.Length), channels);
                 copies.AsSpan(0, buffer.Length).CopyTo(audioBuffer.AsSpan(buffer.Length * i, buffer.Length));
             }
 
