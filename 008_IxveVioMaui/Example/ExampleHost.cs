@@ -12,8 +12,8 @@ namespace IxveVio.Maui.Example;
 
 /// <summary>
 /// Does the platform's part for the MAUI app where there is no platform: the dispatcher, the
-/// current application, its window with the Shell, and the voice service on StartServiceMSG (as
-/// the WinUI App does).
+/// current application, its window with the Shell, and the voice service on StartServiceMSG and
+/// StopServiceMSG (as the WinUI App does).
 /// </summary>
 public sealed class ExampleHost : IPlatformApplication
 {
@@ -35,7 +35,11 @@ public sealed class ExampleHost : IPlatformApplication
             _serviceManager = new ServiceManager();
             _serviceManager.StartService();
         });
-        WeakReferenceMessenger.Default.Register<StopServiceMSG>(this, (_, _) => _serviceManager = null);
+        WeakReferenceMessenger.Default.Register<StopServiceMSG>(this, (_, _) =>
+        {
+            _serviceManager?.StopService();
+            _serviceManager = null;
+        });
     }
 
     public IServiceProvider Services { get; }

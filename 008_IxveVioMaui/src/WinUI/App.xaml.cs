@@ -38,6 +38,7 @@ namespace IxveVio.Maui.WinUI
             {
                 if (serviceManager != null)
                 {
+                    serviceManager.StopService();
                     serviceManager = null;
                 }
             });
