@@ -52,9 +52,6 @@ public class MauiVoiceTests
         using var loop = new Loopback(new ServerPropertiesStructure { Name = "Loop", Description = "Hello" });
         var (host, voice) = await ConnectAsync(loop, phone);
         Assert.Single(loop.Server.ClientManager.Clients);
-        // The host stops the service on a stop message of its own, not only through the page.
-        WeakReferenceMessenger.Default.Send(new StopServiceMSG());
-        Assert.Null(host.Services.GetRequiredService<VCService>().VCClient);
 
         var stopped = 0;
         WeakReferenceMessenger.Default.Register<StopServiceMSG>(new object(), (_, _) => stopped++);

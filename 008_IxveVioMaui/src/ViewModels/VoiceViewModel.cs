@@ -100,7 +100,6 @@ public partial class VoiceViewModel : ObservableObject
         _left = true;
         _speakingTimer.Dispose();
         WeakReferenceMessenger.Default.Send(new StopServiceMSG());
-        _service.Stop();
         return Shell.Current.GoToAsync("..");
     }
 
