@@ -1,4 +1,6 @@
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.Marshalling;
+using OpusSharp.Core.SafeHandlers;
 
 namespace OpusSharp.Core;
 
@@ -13,10 +15,10 @@ public static class NativeOpus
     /// can call them directly.
     /// </summary>
     [DllImport("opus", EntryPoint = "opus_encoder_destroy", ExactSpelling = true)]
-    public static extern unsafe void opus_encoder_destroy(nint encoder);
+    public static extern void opus_encoder_destroy(nint encoder);
 
     [DllImport("opus", EntryPoint = "opus_decoder_destroy", ExactSpelling = true)]
-    public static extern void opus_decoder_destroy(nint encoder);
+    public static extern void opus_decoder_destroy(nint decoder);
 
     /// <summary>
     /// The pointer refers to a string owned by the native library. Callers copy it and never free
@@ -50,7 +52,7 @@ public static class NativeOpus
     /// </summary>
     [DllImport("opus", EntryPoint = "opussharp_encoder_ctl_i", ExactSpelling = true)]
     internal static extern int opussharp_encoder_ctl_i_native(nint encoder,
-        int intrinsic,
+        int request,
         int value);
 
     [DllImport("opus", EntryPoint = "opus_decoder_create", ExactSpelling = true)]
@@ -61,7 +63,7 @@ public static class NativeOpus
 
     [DllImport("opus", EntryPoint = "opus_decode_float", ExactSpelling = true)]
     internal static extern unsafe int opus_decode_float_native(
-        nint handler,
+        nint decoder,
         byte* data,
         int len,
         float* pcm,
@@ -72,7 +74,7 @@ public static class NativeOpus
     /// Wraps the new native encoder in a safe handle, which destroys it when released. The handle
     /// is returned whatever *error holds, so the caller must check *error.
     /// </summary>
-    public static unsafe Core.SafeHandlers.OpusEncoderSafeHandle
+    public static unsafe OpusEncoderSafeHandle
         opus_encoder_create(
             int Fs,
             int channels,
@@ -82,30 +84,30 @@ public static class NativeOpus
         // invoked keeps Free from running when the native call threw, for example when the library
         // or entry point cannot be resolved.
         var invoked = false;
-        var __ref = default(Core.SafeHandlers.OpusEncoderSafeHandle);
+        var handle = default(OpusEncoderSafeHandle);
         var nativeResult = default(nint);
-        var __unmanaged =
-            new global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusEncoderSafeHandle>.ManagedToUnmanagedOut();
+        var marshaller =
+            new SafeHandleMarshaller<OpusEncoderSafeHandle>.ManagedToUnmanagedOut();
         try
         {
             nativeResult = NativeOpus.opus_encoder_create_native(Fs, channels, application, error);
             invoked = true;
             // From here on the returned handle owns the native pointer.
-            __unmanaged.FromUnmanaged(nativeResult);
-            __ref = __unmanaged.ToManaged();
+            marshaller.FromUnmanaged(nativeResult);
+            handle = marshaller.ToManaged();
         }
         finally
         {
             if (invoked)
-                __unmanaged.Free();
+                marshaller.Free();
         }
 
-        return __ref;
+        return handle;
     }
 
     // Binding for: int opus_encode_float(OpusEncoderSafeHandle st, float* pcm, int frame_size, byte* data, int max_data_bytes)
     public static unsafe int opus_encode_float(
-        Core.SafeHandlers.OpusEncoderSafeHandle st,
+        OpusEncoderSafeHandle st,
         float* pcm,
         int frame_size,
         byte* data,
@@ -114,73 +116,73 @@ public static class NativeOpus
         var nativeResult = default(int);
         // The In marshaller holds a reference on the handle for the length of the call, so it
         // cannot be released while native code uses the pointer. Free drops that reference.
-        var __st = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __st.FromManaged(st);
-            nativeResult = NativeOpus.opus_encode_float_native(__st.ToUnmanaged(), pcm, frame_size, data, max_data_bytes);
+            marshaller.FromManaged(st);
+            nativeResult = NativeOpus.opus_encode_float_native(marshaller.ToUnmanaged(), pcm, frame_size, data, max_data_bytes);
         }
         finally
         {
-            __st.Free();
+            marshaller.Free();
         }
 
         return nativeResult;
     }
 
-    // Binding for: int opussharp_encoder_ctl_i(OpusEncoderSafeHandle st, int intrinsic, int value)
+    // Binding for: int opussharp_encoder_ctl_i(OpusEncoderSafeHandle st, int request, int value)
     public static int opussharp_encoder_ctl_i(
-        Core.SafeHandlers.OpusEncoderSafeHandle st,
-        int intrinsic,
+        OpusEncoderSafeHandle st,
+        int request,
         int value)
     {
         var nativeResult = default(int);
         // Same add-ref and release pattern as opus_encode_float.
-        var __st = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __st.FromManaged(st);
-            nativeResult = NativeOpus.opussharp_encoder_ctl_i_native(__st.ToUnmanaged(), intrinsic, value);
+            marshaller.FromManaged(st);
+            nativeResult = NativeOpus.opussharp_encoder_ctl_i_native(marshaller.ToUnmanaged(), request, value);
         }
         finally
         {
-            __st.Free();
+            marshaller.Free();
         }
 
         return nativeResult;
     }
 
     // Binding for: OpusDecoderSafeHandle opus_decoder_create(int Fs, int channels, int* error)
-    public static unsafe Core.SafeHandlers.OpusDecoderSafeHandle opus_decoder_create(
+    public static unsafe OpusDecoderSafeHandle opus_decoder_create(
         int Fs,
         int channels,
         int* error)
     {
         // Same ownership rules as opus_encoder_create: the caller must check *error.
         var invoked = false;
-        var __ref = default(global::OpusSharp.Core.SafeHandlers.OpusDecoderSafeHandle);
+        var handle = default(OpusDecoderSafeHandle);
         var nativeResult = default(nint);
-        var __unmanaged =
-            new global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusDecoderSafeHandle>.ManagedToUnmanagedOut();
+        var marshaller =
+            new SafeHandleMarshaller<OpusDecoderSafeHandle>.ManagedToUnmanagedOut();
         try
         {
             nativeResult = NativeOpus.opus_decoder_create_native(Fs, channels, error);
             invoked = true;
-            __unmanaged.FromUnmanaged(nativeResult);
-            __ref = __unmanaged.ToManaged();
+            marshaller.FromUnmanaged(nativeResult);
+            handle = marshaller.ToManaged();
         }
         finally
         {
             if (invoked)
-                __unmanaged.Free();
+                marshaller.Free();
         }
 
-        return __ref;
+        return handle;
     }
 
-    // Binding for: int opus_decode_float(OpusDecoderSafeHandle handler, byte* data, int len, float* pcm, int frame_size, int decode_fec)
+    // Binding for: int opus_decode_float(OpusDecoderSafeHandle decoder, byte* data, int len, float* pcm, int frame_size, int decode_fec)
     public static unsafe int opus_decode_float(
-        Core.SafeHandlers.OpusDecoderSafeHandle handler,
+        OpusDecoderSafeHandle decoder,
         byte* data,
         int len,
         float* pcm,
@@ -189,15 +191,15 @@ public static class NativeOpus
     {
         var nativeResult = default(int);
         // Same add-ref and release pattern as opus_encode_float.
-        var __handler = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusDecoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusDecoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __handler.FromManaged(handler);
-            nativeResult = NativeOpus.opus_decode_float_native(__handler.ToUnmanaged(), data, len, pcm, frame_size, decode_fec);
+            marshaller.FromManaged(decoder);
+            nativeResult = NativeOpus.opus_decode_float_native(marshaller.ToUnmanaged(), data, len, pcm, frame_size, decode_fec);
         }
         finally
         {
-            __handler.Free();
+            marshaller.Free();
         }
 
         return nativeResult;

@@ -37,9 +37,9 @@ public class OpusEncoder : IOpusEncoder
     }
 
     ///<inheritdoc />
-    public int Ctl(EncoderCTL intrinsic, int value)
+    public int Ctl(EncoderCTL request, int value)
     {
         // The result is passed back unchanged.
-        return _encoder.Ctl(intrinsic, value);
+        return _encoder.Ctl(request, value);
     }
 }

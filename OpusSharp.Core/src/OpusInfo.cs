@@ -1,6 +1,3 @@
-using OpusSharp.Core.Dynamic;
-using OpusSharp.Core.Static;
-
 namespace OpusSharp.Core;
 
 public class OpusInfo

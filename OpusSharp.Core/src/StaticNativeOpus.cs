@@ -1,4 +1,6 @@
 using System.Runtime.InteropServices;
+using System.Runtime.InteropServices.Marshalling;
+using OpusSharp.Core.SafeHandlers;
 
 namespace OpusSharp.Core;
 
@@ -9,10 +11,10 @@ namespace OpusSharp.Core;
 public static class StaticNativeOpus
 {
     [DllImport("__Internal", EntryPoint = "opus_encoder_destroy", ExactSpelling = true)]
-    public static extern unsafe void opus_encoder_destroy(nint encoder);
+    public static extern void opus_encoder_destroy(nint encoder);
 
     [DllImport("__Internal", EntryPoint = "opus_decoder_destroy", ExactSpelling = true)]
-    public static extern void opus_decoder_destroy(nint encoder);
+    public static extern void opus_decoder_destroy(nint decoder);
 
     [DllImport("__Internal", EntryPoint = "opus_get_version_string", ExactSpelling = true)]
     public static extern unsafe byte* opus_get_version_string();
@@ -37,7 +39,7 @@ public static class StaticNativeOpus
     /// </summary>
     [DllImport("__Internal", EntryPoint = "opussharp_encoder_ctl_i", ExactSpelling = true)]
     internal static extern int opussharp_encoder_ctl_i_native(nint encoder,
-        int intrinsic,
+        int request,
         int value);
 
     [DllImport("__Internal", EntryPoint = "opus_decoder_create", ExactSpelling = true)]
@@ -48,7 +50,7 @@ public static class StaticNativeOpus
 
     [DllImport("__Internal", EntryPoint = "opus_decode_float", ExactSpelling = true)]
     internal static extern unsafe int opus_decode_float_native(
-        nint handler,
+        nint decoder,
         byte* data,
         int len,
         float* pcm,
@@ -59,7 +61,7 @@ public static class StaticNativeOpus
     /// Returns the Static subclass so that releasing the handle destroys the encoder through
     /// "__Internal", the binding that created it.
     /// </summary>
-    public static unsafe Core.SafeHandlers.StaticOpusEncoderSafeHandle
+    public static unsafe StaticOpusEncoderSafeHandle
         opus_encoder_create(
             int Fs,
             int channels,
@@ -68,30 +70,30 @@ public static class StaticNativeOpus
     {
         // invoked keeps Free from running when the native call threw before returning a pointer.
         var invoked = false;
-        var __ref = default(Core.SafeHandlers.StaticOpusEncoderSafeHandle);
+        var handle = default(StaticOpusEncoderSafeHandle);
         var nativeResult = default(nint);
-        var __unmanaged =
-            new global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.StaticOpusEncoderSafeHandle>.ManagedToUnmanagedOut();
+        var marshaller =
+            new SafeHandleMarshaller<StaticOpusEncoderSafeHandle>.ManagedToUnmanagedOut();
         try
         {
             nativeResult = StaticNativeOpus.
                 opus_encoder_create_native(Fs, channels, application, error);
             invoked = true;
-            __unmanaged.FromUnmanaged(nativeResult);
-            __ref = __unmanaged.ToManaged();
+            marshaller.FromUnmanaged(nativeResult);
+            handle = marshaller.ToManaged();
         }
         finally
         {
             if (invoked)
-                __unmanaged.Free();
+                marshaller.Free();
         }
 
-        return __ref;
+        return handle;
     }
 
     // Binding for: int opus_encode_float(OpusEncoderSafeHandle st, float* pcm, int frame_size, byte* data, int max_data_bytes)
     public static unsafe int opus_encode_float(
-        Core.SafeHandlers.OpusEncoderSafeHandle st,
+        OpusEncoderSafeHandle st,
         float* pcm,
         int frame_size,
         byte* data,
@@ -100,74 +102,74 @@ public static class StaticNativeOpus
         var nativeResult = default(int);
         // Takes the base handle type, so any encoder handle is accepted. Only the native call goes
         // through "__Internal".
-        var __st = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __st.FromManaged(st);
-            nativeResult = StaticNativeOpus.opus_encode_float_native(__st.ToUnmanaged(), pcm, frame_size, data, max_data_bytes);
+            marshaller.FromManaged(st);
+            nativeResult = StaticNativeOpus.opus_encode_float_native(marshaller.ToUnmanaged(), pcm, frame_size, data, max_data_bytes);
         }
         finally
         {
-            __st.Free();
+            marshaller.Free();
         }
 
         return nativeResult;
     }
 
-    // Binding for: int opussharp_encoder_ctl_i(OpusEncoderSafeHandle st, int intrinsic, int value)
+    // Binding for: int opussharp_encoder_ctl_i(OpusEncoderSafeHandle st, int request, int value)
     public static int opussharp_encoder_ctl_i(
-        Core.SafeHandlers.OpusEncoderSafeHandle st,
-        int intrinsic,
+        OpusEncoderSafeHandle st,
+        int request,
         int value)
     {
         var nativeResult = default(int);
         // Same add-ref and release pattern as opus_encode_float above.
-        var __st = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusEncoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __st.FromManaged(st);
-            nativeResult = StaticNativeOpus.opussharp_encoder_ctl_i_native(__st.ToUnmanaged(), intrinsic, value);
+            marshaller.FromManaged(st);
+            nativeResult = StaticNativeOpus.opussharp_encoder_ctl_i_native(marshaller.ToUnmanaged(), request, value);
         }
         finally
         {
-            __st.Free();
+            marshaller.Free();
         }
 
         return nativeResult;
     }
 
     // Binding for: OpusDecoderSafeHandle opus_decoder_create(int Fs, int channels, int* error)
-    public static unsafe Core.SafeHandlers.StaticOpusDecoderSafeHandle opus_decoder_create(
+    public static unsafe StaticOpusDecoderSafeHandle opus_decoder_create(
         int Fs,
         int channels,
         int* error)
     {
         // Returns StaticOpusDecoderSafeHandle so that release goes through "__Internal" as well.
         var invoked = false;
-        var __ref = default(Core.SafeHandlers.StaticOpusDecoderSafeHandle);
+        var handle = default(StaticOpusDecoderSafeHandle);
         var nativeResult = default(nint);
-        var __unmanaged =
-            new global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.StaticOpusDecoderSafeHandle>.ManagedToUnmanagedOut();
+        var marshaller =
+            new SafeHandleMarshaller<StaticOpusDecoderSafeHandle>.ManagedToUnmanagedOut();
         try
         {
             nativeResult = StaticNativeOpus.
                 opus_decoder_create_native(Fs, channels, error);
             invoked = true;
-            __unmanaged.FromUnmanaged(nativeResult);
-            __ref = __unmanaged.ToManaged();
+            marshaller.FromUnmanaged(nativeResult);
+            handle = marshaller.ToManaged();
         }
         finally
         {
             if (invoked)
-                __unmanaged.Free();
+                marshaller.Free();
         }
 
-        return __ref;
+        return handle;
     }
 
-    // Binding for: int opus_decode_float(OpusDecoderSafeHandle handler, byte* data, int len, float* pcm, int frame_size, int decode_fec)
+    // Binding for: int opus_decode_float(OpusDecoderSafeHandle decoder, byte* data, int len, float* pcm, int frame_size, int decode_fec)
     public static unsafe int opus_decode_float(
-        Core.SafeHandlers.OpusDecoderSafeHandle handler,
+        OpusDecoderSafeHandle decoder,
         byte* data,
         int len,
         float* pcm,
@@ -176,15 +178,15 @@ public static class StaticNativeOpus
     {
         var nativeResult = default(int);
         // Takes the base handle type. The reference is held only for the duration of the call.
-        var __handler = default(global::System.Runtime.InteropServices.Marshalling.SafeHandleMarshaller<OpusSharp.Core.SafeHandlers.OpusDecoderSafeHandle>.ManagedToUnmanagedIn);
+        var marshaller = default(SafeHandleMarshaller<OpusDecoderSafeHandle>.ManagedToUnmanagedIn);
         try
         {
-            __handler.FromManaged(handler);
-            nativeResult = StaticNativeOpus.opus_decode_float_native(__handler.ToUnmanaged(), data, len, pcm, frame_size, decode_fec);
+            marshaller.FromManaged(decoder);
+            nativeResult = StaticNativeOpus.opus_decode_float_native(marshaller.ToUnmanaged(), data, len, pcm, frame_size, decode_fec);
         }
         finally
         {
-            __handler.Free();
+            marshaller.Free();
         }
 
         return nativeResult;

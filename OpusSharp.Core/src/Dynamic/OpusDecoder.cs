@@ -9,13 +9,13 @@ namespace OpusSharp.Core.Dynamic;
 /// </summary>
 public class OpusDecoder : IOpusDecoder
 {
-    protected OpusDecoderSafeHandle _handler;
+    protected OpusDecoderSafeHandle _handle;
     private bool _disposed = false;
 
     public unsafe OpusDecoder(int Fs, int channels)
     {
         int error = 0;
-        this._handler = NativeOpus.opus_decoder_create(Fs, channels, &error);
+        this._handle = NativeOpus.opus_decoder_create(Fs, channels, &error);
         CheckError(error);
     }
 
@@ -41,7 +41,7 @@ public class OpusDecoder : IOpusDecoder
             fixed (float* pcmPtr = &pcm.GetPinnableReference())
             {
                 int result = NativeOpus.opus_decode_float(
-                    this._handler, dataPtr, len, pcmPtr, frame_size,
+                    this._handle, dataPtr, len, pcmPtr, frame_size,
                     decode_fec ? 1 : 0);
 
                 CheckError(result);
@@ -54,9 +54,9 @@ public class OpusDecoder : IOpusDecoder
     {
         if (this._disposed) return;
 
-        if (disposing && !this._handler.IsClosed)
+        if (disposing && !this._handle.IsClosed)
         {
-            this._handler.Close();
+            this._handle.Close();
         }
 
         this._disposed = true;
@@ -64,7 +64,7 @@ public class OpusDecoder : IOpusDecoder
 
     protected virtual void ThrowIfDisposed()
     {
-        if (this._disposed || this._handler.IsClosed)
+        if (this._disposed || this._handle.IsClosed)
             throw new ObjectDisposedException(this.GetType().FullName);
     }
 

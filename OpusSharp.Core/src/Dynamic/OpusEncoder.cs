@@ -9,13 +9,13 @@ namespace OpusSharp.Core.Dynamic;
 /// </summary>
 public class OpusEncoder : IOpusEncoder
 {
-    protected OpusEncoderSafeHandle _handler;
+    protected OpusEncoderSafeHandle _handle;
     private bool _disposed = false;
 
     public unsafe OpusEncoder(int Fs, int channels, OpusPredefinedValues application)
     {
         int error = 0;
-        this._handler = NativeOpus.opus_encoder_create(Fs, channels, (int)application, &error);
+        this._handle = NativeOpus.opus_encoder_create(Fs, channels, (int)application, &error);
         CheckError(error);
     }
 
@@ -41,7 +41,7 @@ public class OpusEncoder : IOpusEncoder
             fixed (byte* dataPtr = &data.GetPinnableReference())
             {
                 int result = NativeOpus.opus_encode_float(
-                    this._handler, pcmPtr, frame_size, dataPtr, max_data_bytes);
+                    this._handle, pcmPtr, frame_size, dataPtr, max_data_bytes);
 
                 CheckError(result);
                 return result;
@@ -50,11 +50,11 @@ public class OpusEncoder : IOpusEncoder
     }
 
     ///<inheritdoc />
-    public virtual int Ctl(EncoderCTL intrinsic, int value)
+    public virtual int Ctl(EncoderCTL request, int value)
     {
         ThrowIfDisposed();
         int result = NativeOpus.opussharp_encoder_ctl_i(
-            this._handler, (int)intrinsic, value);
+            this._handle, (int)request, value);
 
         CheckError(result);
         return result;
@@ -64,9 +64,9 @@ public class OpusEncoder : IOpusEncoder
     {
         if (this._disposed) return;
 
-        if (disposing && !this._handler.IsClosed)
+        if (disposing && !this._handle.IsClosed)
         {
-            this._handler.Close();
+            this._handle.Close();
         }
 
         this._disposed = true;
@@ -74,7 +74,7 @@ public class OpusEncoder : IOpusEncoder
 
     protected virtual void ThrowIfDisposed()
     {
-        if (this._disposed || this._handler.IsClosed)
+        if (this._disposed || this._handle.IsClosed)
             throw new ObjectDisposedException(this.GetType().FullName);
     }
 

@@ -10,5 +10,5 @@ public interface IOpusEncoder : IDisposable
     /// <summary>
     /// Sends an integer encoder request (OPUS_SET_*) and returns the native result.
     /// </summary>
-    int Ctl(EncoderCTL intrinsic, int value);
+    int Ctl(EncoderCTL request, int value);
 }

@@ -1,7 +1,17 @@
 namespace OpusSharp.Core.SafeHandlers;
 
-public partial class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
+/// <summary>
+/// Provides a safe handle for static opus decoders.
+/// </summary>
+public sealed class StaticOpusDecoderSafeHandle : OpusDecoderSafeHandle
 {
+    /// <summary>
+    /// Initializes a new instance of <see cref="StaticOpusDecoderSafeHandle" />.
+    /// </summary>
+    public StaticOpusDecoderSafeHandle()
+    {
+    }
+
     /// <summary>
     /// Destroys through "__Internal" so the destroy matches the binding that created the decoder.
     /// Returning true reports success.

@@ -8,14 +8,14 @@ namespace OpusSharp.Core.Static;
 /// </summary>
 public class OpusDecoder : IOpusDecoder
 {
-    protected OpusDecoderSafeHandle _handler;
+    protected OpusDecoderSafeHandle _handle;
     private bool _disposed = false;
 
     public unsafe OpusDecoder(int Fs, int channels)
     {
         int error = 0;
         // A negative error means creation failed. CheckError then throws.
-        this._handler = StaticNativeOpus.opus_decoder_create(Fs, channels, &error);
+        this._handle = StaticNativeOpus.opus_decoder_create(Fs, channels, &error);
         CheckError(error);
     }
 
@@ -46,7 +46,7 @@ public class OpusDecoder : IOpusDecoder
                 // pcm must hold frame_size samples per channel. A non-negative result is the
                 // number of decoded samples per channel.
                 int result = StaticNativeOpus.opus_decode_float(
-                    this._handler, dataPtr, len, pcmPtr, frame_size,
+                    this._handle, dataPtr, len, pcmPtr, frame_size,
                     decode_fec ? 1 : 0);
 
                 CheckError(result);
@@ -63,9 +63,9 @@ public class OpusDecoder : IOpusDecoder
     {
         if (this._disposed) return;
 
-        if (disposing && !this._handler.IsClosed)
+        if (disposing && !this._handle.IsClosed)
         {
-            this._handler.Close();
+            this._handle.Close();
         }
 
         this._disposed = true;
@@ -74,7 +74,7 @@ public class OpusDecoder : IOpusDecoder
     protected virtual void ThrowIfDisposed()
     {
         // Also throws when the handle was closed from outside this object.
-        if (this._disposed || this._handler.IsClosed)
+        if (this._disposed || this._handle.IsClosed)
             throw new ObjectDisposedException(this.GetType().FullName);
     }
 

@@ -8,14 +8,14 @@ namespace OpusSharp.Core.Static;
 /// </summary>
 public class OpusEncoder : IOpusEncoder
 {
-    protected OpusEncoderSafeHandle _handler;
+    protected OpusEncoderSafeHandle _handle;
     private bool _disposed = false;
 
     public unsafe OpusEncoder(int Fs, int channels, OpusPredefinedValues application)
     {
         int error = 0;
         // application is passed as its numeric enum value. A negative error means creation failed.
-        this._handler = StaticNativeOpus.opus_encoder_create(Fs, channels, (int)application, &error);
+        this._handle = StaticNativeOpus.opus_encoder_create(Fs, channels, (int)application, &error);
         CheckError(error);
     }
 
@@ -45,7 +45,7 @@ public class OpusEncoder : IOpusEncoder
                 // max_data_bytes is passed unchecked, so it must not exceed data.Length. A
                 // non-negative result is the number of bytes written to data.
                 int result = StaticNativeOpus.opus_encode_float(
-                    this._handler, pcmPtr, frame_size, dataPtr, max_data_bytes);
+                    this._handle, pcmPtr, frame_size, dataPtr, max_data_bytes);
 
                 CheckError(result);
                 return result;
@@ -54,12 +54,12 @@ public class OpusEncoder : IOpusEncoder
     }
 
     ///<inheritdoc />
-    public virtual int Ctl(EncoderCTL intrinsic, int value)
+    public virtual int Ctl(EncoderCTL request, int value)
     {
         ThrowIfDisposed();
         // A negative result throws. Any other result is returned as is.
         int result = StaticNativeOpus.opussharp_encoder_ctl_i(
-            this._handler, (int)intrinsic, value);
+            this._handle, (int)request, value);
 
         CheckError(result);
         return result;
@@ -73,9 +73,9 @@ public class OpusEncoder : IOpusEncoder
     {
         if (this._disposed) return;
 
-        if (disposing && !this._handler.IsClosed)
+        if (disposing && !this._handle.IsClosed)
         {
-            this._handler.Close();
+            this._handle.Close();
         }
 
         this._disposed = true;
@@ -83,7 +83,7 @@ public class OpusEncoder : IOpusEncoder
 
     protected virtual void ThrowIfDisposed()
     {
-        if (this._disposed || this._handler.IsClosed)
+        if (this._disposed || this._handle.IsClosed)
             throw new ObjectDisposedException(this.GetType().FullName);
     }
 
