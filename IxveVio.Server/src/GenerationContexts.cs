@@ -1,9 +1,5 @@
-using System.Collections.Concurrent;
 using System.Text.Json.Serialization;
-using IxveVio.Core;
 using IxveVio.Core.Diagnostics;
-using IxveVio.Network;
-using IxveVio.Server.Runtime;
 using IxveVio.Network.Servers;
 
 namespace IxveVio.Server.Runtime;

@@ -1,23 +1,20 @@
 using System.CommandLine;
 using System.Text.RegularExpressions;
-using IxveVio.Core;
-using IxveVio.Network;
 using IxveVio.Network.Packets;
 using IxveVio.Network.Servers;
 
 namespace IxveVio.Server.Runtime.Commands;
 
 /// <summary>
-/// Console command that clears the mute flag on one or more named voice clients; deafen is left
-/// unchanged.
+/// Console command that clears deafen and mute on one or more named voice clients.
 /// </summary>
-public sealed class UnmuteCommand : Command
+public sealed class UndeafenCommand : Command
 {
-    public UnmuteCommand(IxveVioPlayers players) : base("unmute", "Unmutes a Voice Client.")
+    public UndeafenCommand(IxveVioPlayers players) : base("undeafen", "Undeafens a Voice Client.")
     {
         var nameArg = new Argument<string>("player")
         {
-            Description = "The name of the player to unmute."
+            Description = "The name of the player to undeafen."
         };
         Add(nameArg);
 
@@ -30,8 +27,8 @@ public sealed class UnmuteCommand : Command
                 return;
             }
 
-            // Names are separated by "," or "&&"; separators and blanks are dropped, and unknown
-            // names are skipped without a message.
+            // Names are separated by "," or "&&"; separators and blanks are dropped, and names
+            // with no connected client are ignored.
             var targets = Regex.Split(playerName, @"(,|&&)")
                 .Select(p => p.Trim()).Where(p => !string.IsNullOrWhiteSpace(p) && p != "," && p != "&&")
                 .ToArray();
@@ -39,9 +36,12 @@ public sealed class UnmuteCommand : Command
                          .Select(t => players.Clients.FirstOrDefault(c => c.Name == t))
                          .OfType<IxveVioClient>())
             {
+                vcClient.Deafened = false;
+                // Undeafening also clears mute, so the client ends both unmuted and undeafened.
                 vcClient.Muted = false;
-                // Sent reliably and in order so the client's own mute state follows the server.
-                vcClient.Send(new InvokePlayerUnMutePacket(), DeliveryMethod.ReliableOrdered);
+                // Sent reliably and in order so the client does not miss or reorder the state
+                // change.
+                vcClient.Send(new InvokePlayerUnDeafenPacket(), DeliveryMethod.ReliableOrdered);
             }
         });
     }

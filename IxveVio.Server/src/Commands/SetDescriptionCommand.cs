@@ -1,5 +1,4 @@
 using System.CommandLine;
-using System.ComponentModel.DataAnnotations;
 
 namespace IxveVio.Server.Runtime.Commands
 {
@@ -9,17 +8,6 @@ namespace IxveVio.Server.Runtime.Commands
         {
             Add(new Argument<string>("description"));
             SetAction(new SetDescriptionHandler().Handle);
-        }
-
-        [Serializable]
-        private sealed class StaticHandlers
-        {
-            public static readonly StaticHandlers Instance;
-
-            static StaticHandlers()
-            {
-                Instance = new StaticHandlers();
-            }
         }
 
         private sealed class SetDescriptionHandler

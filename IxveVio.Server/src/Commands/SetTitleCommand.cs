@@ -1,7 +1,5 @@
 using System.CommandLine;
 using System.Text.RegularExpressions;
-using IxveVio.Core;
-using IxveVio.Network;
 using IxveVio.Network.Packets;
 using IxveVio.Network.Servers;
 

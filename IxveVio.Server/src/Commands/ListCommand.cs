@@ -10,32 +10,9 @@ namespace IxveVio.Server.Runtime.Commands
             SetAction(new ListHandler().Handle);
         }
 
-        [Serializable]
-        private sealed class ClientNameSelector
-        {
-            public static readonly ClientNameSelector Instance;
-
-            static ClientNameSelector()
-            {
-                Instance = new ClientNameSelector();
-            }
-
-            /// <summary>
-            /// Maps a client dictionary entry to that client's name, which may be null.
-            /// </summary>
-            internal string? GetClientName(KeyValuePair<Guid, IxveVio.Network.Servers.IxveVioClient> x)
-            {
-                return x.Value.Name;
-            }
-
-            internal string GetName(string name)
-            {
-                return name;
-            }
-        }
         private sealed class ListHandler
         {
-            internal void Handle(ParseResult __)
+            internal void Handle(ParseResult result)
             {
                 var clients = Program.Server?.ClientManager.Clients;
                 if (clients is null) return;
@@ -47,7 +24,7 @@ namespace IxveVio.Server.Runtime.Commands
                 {
                     // Names can be null, and string.Join writes a null entry as an empty string,
                     // so three clients with one unnamed one give "a, , c".
-                    var names = clients.Select(ClientNameSelector.Instance.GetClientName).Select(ClientNameSelector.Instance.GetName);
+                    var names = clients.Values.Select(client => client.Name);
                     sb.AppendLine(string.Join(", ", names));
                 }
 

@@ -1,5 +1,4 @@
 using System.CommandLine;
-using System.ComponentModel.DataAnnotations;
 
 namespace IxveVio.Server.Runtime.Commands
 {

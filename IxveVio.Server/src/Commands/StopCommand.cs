@@ -11,7 +11,7 @@ namespace IxveVio.Server.Runtime.Commands
 
         private sealed class StopHandler
         {
-            internal void Handle(ParseResult __)
+            internal void Handle(ParseResult result)
             {
                 // The returned task is discarded, so this handler returns before the stop
                 // completes.

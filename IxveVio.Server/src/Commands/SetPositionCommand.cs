@@ -1,7 +1,6 @@
 using System.CommandLine;
 using System.Text.RegularExpressions;
 using IxveVio.Core;
-using IxveVio.Network;
 using IxveVio.Network.Servers;
 
 namespace IxveVio.Server.Runtime.Commands;
