@@ -1,6 +1,5 @@
 using SoundFlow.Abstracts;
 using SoundFlow.Midi.Interfaces;
-using System.Runtime.CompilerServices;
 
 namespace SoundFlow.Synthesis;
 
@@ -10,9 +9,7 @@ namespace SoundFlow.Synthesis;
 public sealed partial class Synthesizer : SoundComponent, IMidiControllable
 {
     /// <summary>
-    /// Forwards an MPE event to the note pool, passing true as the fixed second argument; inlining
-    /// is disabled for this call.
+    /// Forwards an MPE event to the note pool, passing true as the fixed second argument.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
-    internal void ProcessMpeEvent(object b) => MusicalNotePool.ProcessMpeEvent(b, true);
+    internal void ProcessMpeEvent(object evt) => MusicalNotePool.ProcessMpeEvent(evt, true);
 }

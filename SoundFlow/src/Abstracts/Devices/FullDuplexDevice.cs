@@ -1,5 +1,4 @@
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using SoundFlow.Backends.MiniAudio;
 using SoundFlow.Backends.MiniAudio.Devices;
@@ -19,7 +18,6 @@ public sealed partial class FullDuplexDevice : AudioDevice
     /// <summary>
     /// Starts the full-duplex audio device to begin simultaneous audio playback and capture.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public sealed override void Start()
     {
         // Calls after disposal throw, but a second Start on a running device does nothing.
@@ -46,7 +44,6 @@ public sealed partial class FullDuplexDevice : AudioDevice
     /// <summary>
     /// Stops the full-duplex audio device, halting both capture and playback.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public sealed override void Stop()
     {
         if (_disposed)
@@ -74,7 +71,6 @@ public sealed partial class FullDuplexDevice : AudioDevice
     /// <summary>
     /// Stops the capture and playback devices.
     /// </summary>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public sealed override void Dispose()
     {
         // Repeated Dispose calls return at once, so the native handle is never released twice.

@@ -1,4 +1,3 @@
-using System.Runtime.CompilerServices;
 using SoundFlow.Abstracts.Devices;
 
 namespace SoundFlow.Structs.Events;
@@ -13,7 +12,6 @@ public sealed class AudioFramesRenderedEventArgs : EventArgs
     /// </summary>
     /// <param name="device">The audio device that rendered the frames.</param>
     /// <param name="frameCount">The number of frames that were rendered.</param>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     public AudioFramesRenderedEventArgs(AudioDevice device, int frameCount)
     {
         // Both values are stored as given, without checks. FrameCount is the running total
@@ -28,7 +26,6 @@ public sealed class AudioFramesRenderedEventArgs : EventArgs
     internal AudioDevice Device
     {
         get;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set;
     }
 
@@ -38,7 +35,6 @@ public sealed class AudioFramesRenderedEventArgs : EventArgs
     internal int FrameCount
     {
         get;
-        [MethodImpl(MethodImplOptions.NoInlining)]
         set;
     }
 }

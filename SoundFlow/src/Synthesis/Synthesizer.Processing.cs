@@ -1,6 +1,5 @@
 using System.Buffers;
 using System.Diagnostics;
-using System.Runtime.CompilerServices;
 using SoundFlow.Abstracts;
 using SoundFlow.Enums;
 using SoundFlow.Midi.Interfaces;
@@ -19,7 +18,6 @@ public sealed partial class Synthesizer : SoundComponent, IMidiControllable
     /// Processes the event. MPE events are immediately applied to the channel, while other events are queued to be processed during the next audio generation cycle.
     /// </summary>
     /// <param name="evt">The audio event to process.</param>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     internal void ProcessMpeEvent(AudioEvent evt)
     {
         var channel = _channels[evt.ChannelNumber];
@@ -92,7 +90,6 @@ public sealed partial class Synthesizer : SoundComponent, IMidiControllable
     /// </summary>
     /// <param name="buffer">The buffer to fill with generated audio data.</param>
     /// <param name="channels">The number of audio channels to generate.</param>
-    [MethodImpl(MethodImplOptions.NoInlining)]
     protected sealed override unsafe void GenerateAudio(Span<float> buffer, int channels)
     {
         // Queued events are applied before any voice renders, so their effect shows in this block.
