@@ -1,5 +1,3 @@
-using System;
-
 namespace IxveVio.Client;
 
 public static class ClientBranding

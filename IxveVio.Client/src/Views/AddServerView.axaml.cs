@@ -1,6 +1,4 @@
-using Avalonia;
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace IxveVio.Client.Views;
 
@@ -10,10 +8,5 @@ public partial class AddServerView : UserControl
     {
         // Loads the paired AXAML; its controls and bindings exist only after this call.
         InitializeComponent();
-    }
-
-    private void InitializeComponent()
-    {
-        AvaloniaXamlLoader.Load(this);
     }
 }

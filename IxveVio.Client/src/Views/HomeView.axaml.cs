@@ -7,7 +7,7 @@ namespace IxveVio.Client.Views
         public HomeView()
         {
             // Builds the controls from HomeView.axaml; bindings only work after this runs.
-            InitializeComponent(true);
+            InitializeComponent();
         }
     }
 }

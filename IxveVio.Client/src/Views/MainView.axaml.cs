@@ -1,4 +1,3 @@
-using Avalonia;
 using Avalonia.Controls;
 using Avalonia.Input;
 using Avalonia.Interactivity;
@@ -13,9 +12,9 @@ public partial class MainView : UserControl
         InitializeComponent();
     }
 
-    protected override void OnLoaded(RoutedEventArgs d)
+    protected override void OnLoaded(RoutedEventArgs e)
     {
-        base.OnLoaded(d);
+        base.OnLoaded(e);
         var topLevel = TopLevel.GetTopLevel(this);
         // Without an insets manager the edge-to-edge and system-bar settings are skipped.
         if (topLevel?.InsetsManager == null)

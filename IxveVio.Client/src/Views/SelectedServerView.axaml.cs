@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace IxveVio.Client.Views;
 
@@ -7,6 +6,6 @@ public partial class SelectedServerView : UserControl
 {
     public SelectedServerView()
     {
-        InitializeComponent(true);
+        InitializeComponent();
     }
 }

@@ -1,7 +1,4 @@
-#pragma warning disable CA1416
-using Avalonia;
 using Avalonia.Markup.Xaml;
-using Avalonia.Markup.Xaml.Styling;
 
 namespace IxveVio.Client.Themes.DarkPurple
 {

@@ -7,11 +7,6 @@ namespace IxveVio.Client.Themes.Light
         public Colors()
         {
             // Colors.axaml names this type as x:Class, so loading fills it with its colours.
-            InitializeComponent();
-        }
-
-        private void InitializeComponent()
-        {
             AvaloniaXamlLoader.Load(this);
         }
     }

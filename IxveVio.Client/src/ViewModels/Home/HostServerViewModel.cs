@@ -7,7 +7,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using IxveVio.Client.Locales;
 using IxveVio.Client.Services;
-using IxveVio.Client.ViewModels;
 using ServerProgram::IxveVio.Server.Runtime;
 using Message.Avalonia.Controls;
 

@@ -1,10 +1,6 @@
-using System;
-using System.Threading.Tasks;
 using Avalonia.Controls;
 using Avalonia.Interactivity;
 using Avalonia.Media;
-using Avalonia.Threading;
-using IxveVio.Core;
 
 namespace IxveVio.Client.Views.Home;
 

@@ -1,5 +1,4 @@
 using Avalonia.Controls;
-using Avalonia.Markup.Xaml;
 
 namespace IxveVio.Client.Views.Home;
 
@@ -8,6 +7,6 @@ public partial class HostServerView : UserControl
     public HostServerView()
     {
         // Loads the markup, whose compiled bindings expect a HostServerViewModel DataContext.
-        this.InitializeComponent();
+        InitializeComponent();
     }
 }
