@@ -1,6 +1,3 @@
-using Microsoft.Maui;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Devices;
 using OpusSharp.Core;
 
 namespace IxveVio.Maui;

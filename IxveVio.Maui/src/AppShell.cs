@@ -1,4 +1,3 @@
-using Microsoft.Maui.Controls;
 using Desktop = IxveVio.Maui.Views.Desktop;
 using Mobile = IxveVio.Maui.Views.Mobile;
 

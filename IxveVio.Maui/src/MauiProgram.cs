@@ -1,7 +1,5 @@
 using CommunityToolkit.Maui;
 using IxveVio.Maui.Services;
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui.Hosting;
 
 namespace IxveVio.Maui;
 

@@ -1,6 +1,3 @@
-using Microsoft.Extensions.DependencyInjection;
-using Microsoft.Maui;
-
 namespace IxveVio.Maui.Services;
 
 /// <summary>

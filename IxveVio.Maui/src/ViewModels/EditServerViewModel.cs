@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.Input;
 using IxveVio.Maui.Models;
 using IxveVio.Maui.Services;
-using Microsoft.Maui.Controls;
 
 namespace IxveVio.Maui.ViewModels;
 

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using IxveVio.Maui.Models;
 using IxveVio.Maui.Services;
 using IxveVio.Network.Clients;
-using Microsoft.Maui.Controls;
 
 namespace IxveVio.Maui.ViewModels;
 

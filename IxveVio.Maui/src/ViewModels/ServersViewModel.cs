@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using CommunityToolkit.Mvvm.Input;
 using IxveVio.Maui.Models;
 using IxveVio.Maui.Services;
-using Microsoft.Maui.Controls;
 
 namespace IxveVio.Maui.ViewModels;
 

@@ -7,7 +7,6 @@ using IxveVio.Maui.Models;
 using IxveVio.Maui.Services;
 using IxveVio.Network.Clients;
 using IxveVio.Network.World;
-using Microsoft.Maui.Controls;
 
 namespace IxveVio.Maui.ViewModels;
 

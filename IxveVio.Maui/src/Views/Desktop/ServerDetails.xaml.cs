@@ -1,5 +1,3 @@
-using IxveVio.Maui.ViewModels;
-
 namespace IxveVio.Maui.Views.Desktop;
 
 public partial class ServerDetails : ContentPage

@@ -23,8 +23,7 @@ public partial class Settings
             // clamped here, for example 70000 becomes 65535.
             if (num > 65535 || num < 1025)
             {
-                var n = Math.Clamp(num, 1025, 65535);
-                viewModel.Settings.ClientPort = n;
+                viewModel.Settings.ClientPort = Math.Clamp(num, 1025, 65535);
             }
         }
         else
@@ -49,8 +48,7 @@ public partial class Settings
         {
             if (num > 2000 || num < 40)
             {
-                var n = Math.Clamp(num, 40, 2000);
-                viewModel.Settings.JitterBufferSize = n;
+                viewModel.Settings.JitterBufferSize = Math.Clamp(num, 40, 2000);
             }
         }
         else

@@ -1,16 +1,9 @@
-using IxveVio.Maui.Models;
 using IxveVio.Maui.Services;
 using IxveVio.Maui.ViewModels;
 using IxveVio.Network.Clients;
-using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Maui.Controls.Internals;
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Controls.Xaml;
-using Microsoft.Maui.Controls;
-using Microsoft.Maui.Graphics;
-using Microsoft.Maui;
 using SimpleToolkit.Core;
-using System;
 
 namespace IxveVio.Maui.Views.Desktop;
 

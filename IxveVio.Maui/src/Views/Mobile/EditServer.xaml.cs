@@ -48,9 +48,9 @@ public partial class EditServer : ContentPage
         {
             if(int.TryParse(entry.Text, out var key))
             {
-                if (key is > 32767 or < -32768)
+                if (key is > short.MaxValue or < short.MinValue)
                 {
-                    key = Math.Clamp(key, -32768, 32767);
+                    key = Math.Clamp(key, short.MinValue, short.MaxValue);
                     viewModel.UnsavedServer.Key = (short)key;
                 }
                 return;
@@ -59,7 +59,7 @@ public partial class EditServer : ContentPage
             // Dropping the minus sign means this path never yields a negative key.
             if (int.TryParse(new string(entry.Text.Where(char.IsDigit).ToArray()), out key))
             {
-                key = Math.Clamp(key, -32768, 32767);
+                key = Math.Clamp(key, short.MinValue, short.MaxValue);
                 viewModel.UnsavedServer.Key = (short)key;
                 entry.Text = key.ToString();
                 return;

@@ -1,4 +1,3 @@
-using CommunityToolkit.Maui.Behaviors;
 using System.Diagnostics.CodeAnalysis;
 using IxveVio.Maui.ViewModels;
 
@@ -40,21 +39,20 @@ public partial class Settings
         else
         {
             if (port <= 65535 && port >= 1025) return;
-            var newPort = Math.Clamp(port, 1025, 65535);
-            viewModel.Settings.ClientPort = newPort;
+            viewModel.Settings.ClientPort = Math.Clamp(port, 1025, 65535);
         }
     }
 
     private void BufferEntryUnfocused(object? sender, FocusEventArgs e)
     {
         if (sender is not Entry entry) return;
-        if (!int.TryParse(entry.Text, out var port))
+        if (!int.TryParse(entry.Text, out var size))
         {
-            if (int.TryParse(new string(entry.Text.Where(char.IsDigit).ToArray()), out port))
+            if (int.TryParse(new string(entry.Text.Where(char.IsDigit).ToArray()), out size))
             {
-                var newPort = Math.Clamp(port, 40, 2000);
-                viewModel.Settings.JitterBufferSize = newPort;
-                entry.Text = newPort.ToString();
+                var newSize = Math.Clamp(size, 40, 2000);
+                viewModel.Settings.JitterBufferSize = newSize;
+                entry.Text = newSize.ToString();
                 return;
             }
 
@@ -63,9 +61,8 @@ public partial class Settings
         }
         else
         {
-            if (port <= 2000 && port >= 40) return;
-            var newPort = Math.Clamp(port, 40, 2000);
-            viewModel.Settings.JitterBufferSize = newPort;
+            if (size <= 2000 && size >= 40) return;
+            viewModel.Settings.JitterBufferSize = Math.Clamp(size, 40, 2000);
         }
     }
 

@@ -1,17 +1,11 @@
 #pragma warning disable XLOC0006 // Resource is not localized
-using Microsoft.Extensions.Logging;
 using Microsoft.Maui.Controls.Shapes;
-using Microsoft.Maui.Platform;
 using SimpleToolkit.Core;
-using IxveVio.Core;
 using IxveVio.Core.Network;
 using IxveVio.Maui.Models;
 using IxveVio.Maui.ViewModels;
-using IxveVio.Network;
-using IxveVio.Network.Packets;
 using IxveVio.Maui.Services;
 using IxveVio.Network.Clients;
-using Microsoft.Extensions.DependencyInjection;
 
 namespace IxveVio.Maui.Views.Mobile;
 

@@ -10,7 +10,7 @@ using SimpleToolkit.Core;
 namespace IxveVio.Maui.Views.Mobile {
     public partial class Voice : ContentPage {
 
-        private sealed partial class cg {
+        private sealed partial class ChannelTemplate {
             internal object LoadDataTemplate() {
                 var rootGrid = new Grid();
                 var templateScope = new NameScope();
