@@ -21,14 +21,14 @@ public partial class Voice : ContentPage
 
         // The key has to exist before InitializeComponent, because a StaticResource lookup in the
         // XAML resolves while the page is being built.
-        Resources.Add("ParticipantsTemplate", LoadDataTemplate());
+        Resources.Add("ParticipantsTemplate", LoadParticipantsTemplate());
         Resources.Add("ChannelsTemplate", new DataTemplate(LoadChannelTemplate));
         BindingContext = new VoiceViewModel(this, VCClient);
 
         InitializeComponent();
     }
 
-    public DataTemplate LoadDataTemplate()
+    public DataTemplate LoadParticipantsTemplate()
     {
         // The factory runs once for each participant card, so every card gets its own Style and
         // trigger instances.

@@ -39,7 +39,7 @@ public partial class Voice
         // have to run on the main thread.
         MainThread.BeginInvokeOnMainThread(async () =>
         {
-            var result = await DisplayActionSheet("The server ended the connection.", null, null);
+            await DisplayActionSheet("The server ended the connection.", null, null);
             // Runs only after the action sheet is dismissed, so the user sees the message before
             // the screen is left.
             Exit();
