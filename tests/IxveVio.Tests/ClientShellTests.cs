@@ -72,6 +72,11 @@ public class ClientShellTests
             var (services, main) = ClientApp.StartFresh();
             var appearance = new AppearanceSettingsViewModel(services);
             Assert.Equal(5, appearance.Themes.Count);
+            foreach (var theme in appearance.Themes)
+            {
+                appearance.AppearanceSettings.SelectedTheme = theme.Id;
+                Assert.Equal(theme.Variant, Application.Current!.RequestedThemeVariant);
+            }
 
             appearance.AppearanceSettings.SelectedTheme = ClientBranding.LightThemeGuid;
             appearance.AppearanceSettings.SelectedBackgroundImage = ClientBranding.NoBackgroundGuid;
